@@ -1,0 +1,204 @@
+using System.Drawing;
+using System.ComponentModel;
+using System.Windows.Forms;
+using Drawing = System.Drawing;
+using Printing = System.Drawing.Printing;
+
+
+namespace DruckUtilities.ProjektDrucker
+{
+	public class Drucker : Component
+	{
+		private class DruckDokument : DruckUtilities.DruckDokument
+		{
+			private Drucker drucker;
+
+			public DruckDokument(Drucker d) { drucker = d; }
+
+			protected override void OnBeginPrint(System.Drawing.Printing.PrintEventArgs e)
+			{
+				base.OnBeginPrint(e);
+				e.Cancel = !drucker.BeginDruck();
+			}
+
+			protected override void OnPrintPage(System.Drawing.Printing.PrintPageEventArgs e)
+			{
+				base.OnPrintPage (e);
+				e.HasMorePages = drucker.DruckeAuftrag(SeitenrandKorrekturEnable, e);
+			}
+		}
+
+		private DruckDokument dokument;
+		public DruckUtilities.DruckDokument Dokument
+		{
+			get
+			{
+				return dokument;
+			}
+		}
+
+		private DruckListe liste;
+		public DruckListe Liste
+		{
+			get
+			{
+				return liste;
+			}
+		}
+
+		private DruckAuftragArgumente args;
+		private DruckAuftrag aktAuftrag;
+		private DruckAuftrag standardAuftrag;
+		public DruckAuftrag StandardAuftrag
+		{
+			get
+			{
+				return standardAuftrag;
+			}
+			set
+			{
+				standardAuftrag = value;
+			}
+		}
+
+		public Drucker()
+		{
+			dokument = new DruckDokument(this);
+			liste = new DruckListe(this);
+			args = new DruckAuftragArgumente();
+		}
+
+		private bool BeginDruck()
+		{
+			aktAuftrag = liste.ErsterAusführbarerAuftrag;
+			if (aktAuftrag == null)
+			{
+				if (StandardAuftrag == null)
+					return false;
+				aktAuftrag = StandardAuftrag;
+			}
+			aktAuftrag.BeginDruck();
+
+			args.AnzahlSeiten = 0;
+			args.Seite = 1;
+			args.Vorbehandlung = aktAuftrag.AutoMehrseitig;
+			args.NeueSeite = true;
+			return true;
+		}
+
+		private bool DruckeAuftrag(bool korrektur, Printing.PrintPageEventArgs e)
+		{
+			args.Ausgabe = e.Graphics;
+			bool next;
+			Rectangle r = e.MarginBounds;
+			if (korrektur)
+				r.Offset(DruckDokument.SeitenrandKorrektur(args.Ausgabe));
+
+			if (args.Vorbehandlung == true)
+			{
+				//Seitenzählung durchführen
+				DruckAuftragArgumente myargs = args;
+				myargs.Seite = 1;
+				myargs.Free = r;
+				DruckeSeitenauftrag(aktAuftrag, myargs);
+				while (aktAuftrag.DruckeAuftrag(myargs))
+				{
+					myargs.Seite++;
+					myargs.Free = r;
+					DruckeSeitenauftrag(aktAuftrag, myargs);
+				}
+				while (aktAuftrag.Folgender != null)
+				{
+					aktAuftrag = aktAuftrag.Folgender;
+					while (aktAuftrag.DruckeAuftrag(myargs))
+					{
+						myargs.Seite++;
+						myargs.Free = r;
+						DruckeSeitenauftrag(aktAuftrag, myargs);
+					}
+				}
+
+				if (aktAuftrag.Folgender == null)
+				{
+					while (aktAuftrag.Übergeordneter != null)
+						aktAuftrag = aktAuftrag.Übergeordneter;
+				}
+				args.AnzahlSeiten = myargs.Seite;
+				args.Seite = 0;
+				args.Vorbehandlung = false;
+				aktAuftrag.BeginDruck();
+			}
+			if (args.NeueSeite == true)
+			{
+				args.Seite++;
+				args.Free = r;
+				DruckeSeitenauftrag(aktAuftrag, args);
+				args.NeueSeite = false;
+			}
+			next = aktAuftrag.DruckeAuftrag(args);
+			if (next == true)
+				args.NeueSeite = true;
+			else if (aktAuftrag.Untergeordneter != null)
+			{
+				aktAuftrag = aktAuftrag.Untergeordneter;
+				next = DruckeAuftrag(korrektur, e);
+			}
+			else if (aktAuftrag.Übergeordneter != null)
+			{
+				while (true)
+				{
+					if (aktAuftrag.Nächster != null)
+					{
+						aktAuftrag = aktAuftrag.Nächster;
+						next = DruckeAuftrag(korrektur, e);
+						break;
+					}
+					else
+					{
+						aktAuftrag = aktAuftrag.Übergeordneter;
+						if (aktAuftrag.Übergeordneter == null)
+						{
+							if (aktAuftrag.NächsterAuftrag != null)
+							{
+								aktAuftrag = aktAuftrag.NächsterAuftrag;
+								next = true;
+								aktAuftrag.BeginDruck();
+								args.AnzahlSeiten = 0;
+								args.Seite = 0;
+								args.Vorbehandlung = aktAuftrag.AutoMehrseitig;
+								args.NeueSeite = true;
+								break;
+							}
+						}
+					}
+					if (aktAuftrag.Übergeordneter == null)
+						break;
+				}
+			}
+			else if (aktAuftrag.NächsterAuftrag != null)
+			{
+				aktAuftrag = aktAuftrag.NächsterAuftrag;
+				next = true;
+				aktAuftrag.BeginDruck();
+				args.AnzahlSeiten = 0;
+				args.Seite = 0;
+				args.Vorbehandlung = aktAuftrag.AutoMehrseitig;
+				args.NeueSeite = true;
+			}
+			return next;
+		}
+
+		private void DruckeSeitenauftrag(DruckAuftrag auftrag, DruckAuftragArgumente args)
+		{
+			if (auftrag.Seitenauftrag != null)
+			{
+				for (auftrag = auftrag.Seitenauftrag; auftrag != null; auftrag = auftrag.Folgender)
+				{
+					auftrag.DruckeAuftrag(args);
+				}
+			}
+		}
+
+
+	}
+}

@@ -1,0 +1,9 @@
+using System;
+
+
+namespace EvtaVel.Datenlogger.Rohdaten
+{
+  //öffentliche Ereignisbehandlungsroutinen-------------------------------------------------------------
+  //KarteAuswertenDatenloggerEventHandler
+  public delegate void KarteAuswertenDatenloggerEventHandler(Object sender, KarteAuswertenDatenloggerEventArgs e);
+}

@@ -1,0 +1,12 @@
+namespace EvtaVel.Datenlogger.Rohdaten
+{
+  //interne Aufzählungen--------------------------------------------------------------------------------
+  //ZuÖffnendeDatendateien
+  internal enum ZuÖffnendeDatendateien
+  {
+    Keine,
+    Benötigte,
+    Benutzte,
+    Alle
+  }
+}

@@ -1,0 +1,12 @@
+namespace EvtaVel.Datenlogger.Rohdaten
+{
+  //öffentliche Aufzählungen----------------------------------------------------------------------------
+  //KarteTyp
+  public enum KarteTyp : byte
+  {
+    Datenlogger = 0x11,
+    Applikation = 0x22,
+    Firmware = 0x33,
+    ApplikationUndFirmware = 0x44
+  }
+}
