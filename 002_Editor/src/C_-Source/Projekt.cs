@@ -7,8 +7,8 @@ using System.Windows.Forms;
 using Utils.MessageBoxExLib;
 using System.Drawing;
 using System.Collections.Generic;
-using WatchdogPro.HardwareSpace;
-using WatchdogPro.ProgrammSpace;
+using HardwareSpace;
+using ProgrammSpace;
 
 namespace EvtaVel
 {

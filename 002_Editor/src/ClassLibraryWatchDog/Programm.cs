@@ -7,7 +7,6 @@ using System.Xml.Schema;
 using Microsoft.Win32;
 using HardwareSpace;
 using EvtaVel;
-using WatchdogPro.DatenloggerRohdaten;
 
 namespace ProgrammSpace
 {

@@ -3,7 +3,6 @@ using System.Threading;
 using System.Diagnostics;
 using System.Windows.Forms;
 using System.IO.Ports;
-using NommengenDLL;
 using ProgrammSpace;
 
 namespace EvtaVel.CpuComm

@@ -1,7 +1,6 @@
 using System;
 using System.Text;
 using EvtaVel;
-using ModulSpace;
 using DruckUtilities;
 using DruckUtilities.ProjektDrucker;
 using ZenlaDor.DruckAufträge.Grundformen;

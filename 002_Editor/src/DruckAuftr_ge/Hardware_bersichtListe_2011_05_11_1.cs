@@ -1,7 +1,6 @@
 using System.Text;
 using EvtaVel;
 using HardwareSpace;
-using ModulSpace;
 using DruckUtilities;
 using DruckUtilities.ProjektDrucker;
 using ZenlaDor.DruckAufträge.Grundformen;

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using HardwareSpace;
 using ProgrammSpace;
 using DruckUtilities;
-using EvtaVel.Datenlogger;
 using WeifenLuo.WinFormsUI.Docking;
 
 namespace EvtaVel 

@@ -6,7 +6,6 @@ using HardwareSpace;
 using System.ComponentModel;
 using System.Windows.Forms;
 using EvtaVel.Dialoge;
-using Releasedefines;
 using System.Runtime.Serialization;
 
 namespace HardwareSpace

@@ -4,7 +4,6 @@ using ProgrammSpace;
 using HardwareSpace;
 using System.ComponentModel;
 using System.Windows.Forms;
-using Releasedefines;
 using System.Runtime.Serialization;
 
 namespace HardwareSpace

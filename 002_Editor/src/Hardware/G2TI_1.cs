@@ -4,7 +4,6 @@ using ProgrammSpace;
 using HardwareSpace;
 using System.Windows.Forms;
 using System.Drawing;
-using Releasedefines;
 using System.Runtime.Serialization;
 
 namespace HardwareSpace

@@ -1,3 +1,4 @@
+using EvtaVel;
 using System;
 using System.Windows.Forms;
 using System.Runtime.Serialization;
@@ -44,10 +45,10 @@ namespace ProgrammSpace
 			OnChanged(this,
 				new ItemChangedInfo(ItemChangedInfo.Art.Changed));
 
-			EvtaVel.Datenlogger dl;
+			ProgrammSpace.Datenlogger dl;
 			try
 			{
-				dl = this.Parent as EvtaVel.Datenlogger;
+				dl = this.Parent as ProgrammSpace.Datenlogger;
 			}
 			catch
 			{

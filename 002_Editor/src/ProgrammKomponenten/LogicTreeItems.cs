@@ -1,3 +1,4 @@
+using EvtaVel;
 using System;
 using System.Runtime.Serialization;
 using System.Windows.Forms;

@@ -7,7 +7,6 @@ using System.IO;
 
 using HardwareSpace;
 using EvtaVel;
-using Datenlogger;
 
 namespace ProgrammSpace
 {

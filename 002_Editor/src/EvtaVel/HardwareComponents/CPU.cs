@@ -7,7 +7,6 @@ using System.Diagnostics;
 
 using ProgrammSpace;
 using EvtaVel;
-using MyStringResource;
 
 namespace HardwareSpace
 {

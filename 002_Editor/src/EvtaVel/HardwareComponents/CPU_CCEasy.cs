@@ -5,7 +5,6 @@ using System.Drawing;
 using System.Runtime.Serialization;
 
 using ProgrammSpace;
-using MyStringResource;
 using EvtaVel;
 
 namespace HardwareSpace

@@ -5,7 +5,6 @@ using System.Runtime.Serialization;
 
 using ProgrammSpace;
 using EvtaVel;
-using MyStringResource;
 
 namespace HardwareSpace
 {

@@ -7,22 +7,22 @@ namespace Deinstallation
 		{
 			try
 			{
-				string path = System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData) + "\\Watchdog Pro";
+				string path = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData), "Watchdog Pro");
 				if(System.IO.Directory.Exists(path))
 				{
 					System.IO.Directory.Delete(path, true);
 				}
-				path = System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData) + "\\Northwind Systems\\Watchdog Pro";
+				path = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData), "Northwind Systems", "Watchdog Pro");
 				if(System.IO.Directory.Exists(path))
 				{
 					System.IO.Directory.Delete(path, true);
 				}
-                path = System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData) + "\\WatchDog pro";
+                path = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData), "WatchDog pro");
                 if (System.IO.Directory.Exists(path))
                 {
                     System.IO.Directory.Delete(path, true);
                 }
-                path = System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData) + "\\Northwind Systems\\WatchDog pro";
+                path = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData), "Northwind Systems", "WatchDog pro");
                 if (System.IO.Directory.Exists(path))
                 {
                     System.IO.Directory.Delete(path, true);

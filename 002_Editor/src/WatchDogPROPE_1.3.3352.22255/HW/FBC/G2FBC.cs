@@ -4,7 +4,6 @@ using System.Text;
 using System.Collections;
 using System.Windows.Forms;
 using System.Runtime.Serialization;
-using Be.Common.PrintHandler;
 
 using EvtaVel;
 using EvtaVel.Dialoge;

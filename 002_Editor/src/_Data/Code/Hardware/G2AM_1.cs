@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using ProgrammSpace;
-using WatchDogPRO_pe;
-using WatchdogPro.ErrorList;
 using EvtaVel;
 using System.Windows.Forms;
 using System.Drawing;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using ProgrammSpace;
-using WatchDogPRO_pe;
 using System.Runtime.Serialization;
 using System.Drawing;
 using System.Windows.Forms;

@@ -1,0 +1,163 @@
+using System;
+using System.Drawing;
+using System.Resources;
+using System.Windows.Forms;
+using ProgrammSpace;
+using EvtaVel.CpuComm;
+using WeifenLuo.WinFormsUI.Docking;
+
+namespace EvtaVel
+{
+	/// <summary>
+	/// Das Hauptfenster des Editors WatchDog PRO.
+	/// </summary>
+	public class Form1 : System.Windows.Forms.Form
+	{
+		public enum ProgModus
+		{
+			Programieren,
+			Simulation,
+			Online
+		}
+
+		public delegate void OnStatusBarMessageEventHandler(object sender, string text);
+
+		public static ResourceManager res = new ResourceManager(typeof(Form1));
+		public static Form1 form;
+		public static Optionen optionen = new Optionen();
+		public static object DragedItem;
+		public static bool Variablenverfolgung = false;
+		public static DataFormats.Format OperatorFormat = DataFormats.GetFormat("WatchDogPRO.Operator");
+		public static DataFormats.Format OperandFormat = DataFormats.GetFormat("WatchDogPRO.Operand");
+		public static DataFormats.Format ModulFormat = DataFormats.GetFormat("WatchDogPRO.Modul");
+
+		public IProjekt projekt;
+		public CPUKommunikation komm;
+		public ProgModus progModus = ProgModus.Programieren;
+		public bool fWatch = false;
+		public bool fWatchSuspend = false;
+		public bool fSimulationLauft = false;
+		public ushort ProgrammIndex = 0;
+
+		public SaveFileDialog saveFileDialog1;
+		public DockPanel dockPanel1;
+		public ToolStripComboBox comboBoxItem_Modus;
+		private MenuStrip menuStrip1;
+		private ToolStrip toolStrip1;
+		private StatusStrip statusStrip1;
+		private ToolStripStatusLabel statusLabel;
+
+		public Form1()
+		{
+			form = this;
+			InitializeComponent();
+			Text = res.GetString("NameDerAnwendung");
+		}
+
+		[STAThread]
+		static void Main()
+		{
+			Application.EnableVisualStyles();
+			Application.Run(new Form1());
+		}
+
+		/// <summary>
+		/// Während ein Text im Baum bearbeitet wird, gehören die Tasten (Entf, Strg+C, ...) dem Textfeld.
+		/// </summary>
+		public void StartTextEdit()
+		{
+			menuStrip1.Enabled = false;
+		}
+
+		public void EndTextEdit()
+		{
+			menuStrip1.Enabled = true;
+		}
+
+		public bool SyntaxCheck()
+		{
+			return projekt != null && projekt.Kompilieren();
+		}
+
+		public void KontextHilfeAnzeigen(IOperator item)
+		{
+		}
+
+		public void DeleteMacroInput(MacroAufruf op, int index, string name)
+		{
+			projekt.DeleteMacroInput(op, index, name);
+		}
+
+		private void StatusBarMessage(object sender, string text)
+		{
+			statusLabel.Text = text;
+		}
+
+		#region Windows Form Designer generated code
+		private void InitializeComponent()
+		{
+			this.menuStrip1 = new System.Windows.Forms.MenuStrip();
+			this.toolStrip1 = new System.Windows.Forms.ToolStrip();
+			this.comboBoxItem_Modus = new System.Windows.Forms.ToolStripComboBox();
+			this.statusStrip1 = new System.Windows.Forms.StatusStrip();
+			this.statusLabel = new System.Windows.Forms.ToolStripStatusLabel();
+			this.dockPanel1 = new WeifenLuo.WinFormsUI.Docking.DockPanel();
+			this.saveFileDialog1 = new System.Windows.Forms.SaveFileDialog();
+			this.toolStrip1.SuspendLayout();
+			this.statusStrip1.SuspendLayout();
+			this.SuspendLayout();
+			// 
+			// menuStrip1
+			// 
+			this.menuStrip1.Name = "menuStrip1";
+			// 
+			// toolStrip1
+			// 
+			this.toolStrip1.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
+			this.comboBoxItem_Modus});
+			this.toolStrip1.Name = "toolStrip1";
+			// 
+			// comboBoxItem_Modus
+			// 
+			this.comboBoxItem_Modus.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
+			this.comboBoxItem_Modus.Items.AddRange(new object[] {
+			ProgModus.Programieren,
+			ProgModus.Simulation,
+			ProgModus.Online});
+			this.comboBoxItem_Modus.SelectedIndex = 0;
+			this.comboBoxItem_Modus.Name = "comboBoxItem_Modus";
+			// 
+			// statusStrip1
+			// 
+			this.statusStrip1.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
+			this.statusLabel});
+			this.statusStrip1.Name = "statusStrip1";
+			// 
+			// dockPanel1
+			// 
+			this.dockPanel1.Dock = System.Windows.Forms.DockStyle.Fill;
+			this.dockPanel1.Name = "dockPanel1";
+			// 
+			// saveFileDialog1
+			// 
+			this.saveFileDialog1.Filter = "WatchDog PRO (*.wdp)|*.wdp";
+			// 
+			// Form1
+			// 
+			this.ClientSize = new System.Drawing.Size(1024, 700);
+			this.Controls.Add(this.dockPanel1);
+			this.Controls.Add(this.statusStrip1);
+			this.Controls.Add(this.toolStrip1);
+			this.Controls.Add(this.menuStrip1);
+			this.MainMenuStrip = this.menuStrip1;
+			this.Name = "Form1";
+			this.toolStrip1.ResumeLayout(false);
+			this.toolStrip1.PerformLayout();
+			this.statusStrip1.ResumeLayout(false);
+			this.statusStrip1.PerformLayout();
+			this.ResumeLayout(false);
+			this.PerformLayout();
+		}
+		#endregion
+	}
+}
