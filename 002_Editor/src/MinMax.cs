@@ -778,7 +778,7 @@ namespace ProgrammSpace
 
 		public override ushort[] Make()
 		{
-			(Nodes[0] as TreeItem).operand.SetWertebereich(new CWertebereich(0,0x7fff7f00,1),false);
+			(Nodes[0] as TreeItem).operand.SetWertebereich(new CWertebereich(0u,0x7fff7f00u,1),false);
 			ushort[] programm = base.Make();
 			programm[INDEX_FlankeInProg] = (ushort)(int)(Nodes[1] as CounterEingangTreeItem).Flanke;
 			programm[INDEX_MerkerIndex] = LokalerHaftMerker.WertIndex;

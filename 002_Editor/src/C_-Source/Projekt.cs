@@ -1294,7 +1294,7 @@ namespace EvtaVel
 				{
 					ZeitCPU = o.LeseBusZeit;
 				}
-				else if (o.Bus == HardwareItem.Bustyp.STATION)
+				else if (o.Bus == BUS.LowSpeedBUS)
 				{
 					ZeitStationenModulR  += o.LeseBusZeit;
 					ZeitStationenModulW  += o.SchreibBusZeit;

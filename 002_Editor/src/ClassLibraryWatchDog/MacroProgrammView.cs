@@ -99,8 +99,8 @@ namespace ProgrammSpace
     {
       IProjekt prj = GetProjekt();
       ContextMenu Menu = new ContextMenu();
-      if (prj.progModus==IProjekt.ProgModus.Monitor && item !=null 
-        && item.DataType != TreeItem.TTreeItemDataTypes.ByteField 
+      if (prj.progModus==Form1.ProgModus.Programieren && item !=null 
+        && item.DataType != TreeItem.TTreeItemDataTypes.NoData 
         && item.DataType != TreeItem.TTreeItemDataTypes.DLSink)
       {
         MacroAufruf ma = this._macroAufruf;

@@ -289,7 +289,7 @@ namespace HardwareSpace
 		{	
 			base.GetObjectData(si, c);
 			si.AddValue("MBer",Bereich);
-			si.AddValue("IWandler", this.StromWandlerKoefizient);
+			si.AddValue("IWandler", (object)this.StromWandlerKoefizient);
 		}
 
 		/// <summary>

@@ -313,11 +313,11 @@ namespace HardwareSpace
 		{
 			ushort[] PA = new ushort[4];
 			EvtaVel.CpuComm.CommERROR commErr = komm.GetPartOfCPUArray(EvtaVel.CpuComm.CPUKommunikation.FeldTyp.PA, ref PA, 0, 1000, PAIndex + T12_PA_HMGNOMINAL, PA.Length, EvtaVel.CpuComm.CPUKommunikation.CompletedInfo.Ausgabe.Still );
-			if (commErr.errorState == EvtaVel.CpuComm.CommERROR.eErrorState.OKAY)
+			if (commErr.errorState == EvtaVel.CpuComm.CommERROR.ERRORs.OK)
 			{
 				
 
-				GFloat min = (GFloat)PA[0];
+				GFloat min = (GFloat)(int)PA[0];
 				uint iN = min.ToStdFloat();
 
 				//Koeffizienten initialisieren

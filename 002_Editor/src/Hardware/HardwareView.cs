@@ -419,7 +419,7 @@ public class HardwareView : TreeView, IMakeError_Behandlung, ISerializable
 	//---------------------------------------------------------------------------------------------
 	protected override void OnItemDrag(ItemDragEventArgs e)
 	{
-		if(this.projekt.progModus != Form1.ProgModus.Parameter)
+		if(this.projekt.progModus != Form1.ProgModus.Programieren)
 		{
 			if (OnStatusBarMessage != null)
 				OnStatusBarMessage(this, Form1.res.GetString("txt28") + this.projekt.progModus.ToString() + Form1.res.GetString("txt29"));
@@ -963,7 +963,7 @@ public class HardwareView : TreeView, IMakeError_Behandlung, ISerializable
 	//---------------------------------------------------------------------------------------------
 	public bool IsLoeschbar()
 	{
-		bool bGueltig = this.GetProjekt().progModus == Form1.ProgModus.Parameter &&
+		bool bGueltig = this.GetProjekt().progModus == Form1.ProgModus.Programieren &&
 			this.SelectedNode != null &&
 			(this.SelectedNode as HardwareItem) is IModul;
 		

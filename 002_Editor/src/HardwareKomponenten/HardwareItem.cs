@@ -104,7 +104,7 @@ namespace HardwareSpace
 		{
 			ContextMenu res = new ContextMenu();
 
-			if (GetProjekt().progModus == Form1.ProgModus.Quittien)
+			if (GetProjekt().progModus == Form1.ProgModus.Programieren)
 				res.MergeMenu(popupMenu);
 
 			/* falls unterniveau ein Modul mit Funktionen findet, übethmt er diese in das Context-Menu */
@@ -145,7 +145,7 @@ namespace HardwareSpace
 
 		public virtual void SubControlsAktualisieren()
 		{
-			bool enable = GetProgModus() != Form1.ProgModus.Quittien && IsVisible;
+			bool enable = GetProgModus() != Form1.ProgModus.Programieren && IsVisible;
 			control.Visible = false;
 
 			if (enable)
@@ -160,7 +160,7 @@ namespace HardwareSpace
 
 		public virtual void SubControlsAktualisieren(bool enable)
 		{
-			control.Visible = GetProgModus() != Form1.ProgModus.Quittien && IsVisible;
+			control.Visible = GetProgModus() != Form1.ProgModus.Programieren && IsVisible;
 
 			if (control.Visible)
 				control.SetBounds(Bounds.Right - Bounds.Width / 3, Bounds.Top + 10, 0, Bounds.Height - 10);

@@ -78,7 +78,7 @@ namespace ProgrammSpace
 
 		public override ushort[] Make()
 		{
-			(Nodes[0] as TreeItem).operand.SetWertebereich(new CWertebereich(0,0x7fff7f00,1),false);
+			(Nodes[0] as TreeItem).operand.SetWertebereich(new CWertebereich(0u,0x7fff7f00u,1),false);
 			ushort[] programm=base.Make();
 			programm[Counter.FlankeInProg]=(ushort)((Nodes[1] as CounterEingangTreeItem).Flanke);
 			return programm;
@@ -179,7 +179,7 @@ namespace ProgrammSpace
 		public override ushort[] Make()
 		{
 			(Nodes[0] as TreeItem).operand.SetEinheit(new CEinheit("s"));
-			(Nodes[0] as TreeItem).operand.SetWertebereich(new CWertebereich(0,0x7fff7f00,1),false);
+			(Nodes[0] as TreeItem).operand.SetWertebereich(new CWertebereich(0u,0x7fff7f00u,1),false);
 			return base.Make();
 		}
 		#endregion

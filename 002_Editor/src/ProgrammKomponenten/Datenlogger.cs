@@ -20,7 +20,7 @@ namespace ProgrammSpace
 		{
 			HardwareSpace.ICPU cpu = GetProjekt().GetCPU();
 			if (cpu != null)
-				SetOperand(cpu.GetOperand((int)EvtaVel.Projekt.DefaultOperands.MMC));
+				SetOperand(cpu.GetOperand(HardwareSpace.CPU.MMCWertIndex));
 		}
 	}
 

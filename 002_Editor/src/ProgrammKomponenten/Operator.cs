@@ -199,7 +199,7 @@ namespace ProgrammSpace
 
 		public override ContextMenu GetPopupMenu()
 		{
-			if (GetProgModus() == Form1.ProgModus.Programmierung)
+			if (GetProgModus() == Form1.ProgModus.Programieren)
 				return popupMenu;
 			else
 				return new ContextMenu();

@@ -67,7 +67,7 @@ namespace ProgrammSpace
 		{
 			decimal wert = (decimal)info.Wert;
 			decimal gerundet = Math.Round(wert, 1);
-			if (wert != gerundet && GetProgModus () == Form1.ProgModus.Programmierung)
+			if (wert != gerundet && GetProgModus () == Form1.ProgModus.Programieren)
 			{
 				string szMeldung = String.Format(Form1.res.GetString("txt174").Replace("\\n", "\n"), wert, gerundet);
 				if (MessageBox.Show(Form1.form, szMeldung, Form1.res.GetString("txt173"), MessageBoxButtons.YesNo) == DialogResult.Yes)

@@ -339,7 +339,7 @@
   		
   		public override void GetValuesFromPA()
   		{
-  			if (this.operand.art != ProgrammSpace.Operand.Art.unused)
+  			if (this.operand.art != ProgrammSpace.Operand.Art.Nichts)
   				operand.GetValueFromPA(operand.wertebereich.min, operand.wertebereich.max);
   		}
   	}

@@ -681,7 +681,7 @@ namespace EvtaVel.Dialoge
 			 
 			ushort[] buffer = new ushort[4];
 
-            if (ccomm.GetCPUArray(CPUKommunikation.FeldTyp.SerienNr, ref buffer).errorState == CPUKommunikation.Fehler.Fehlerfrei)
+            if (ccomm.GetCPUArray(CPUKommunikation.FeldTyp.SerienNr, ref buffer).errorState == CommERROR.ERRORs.OK)
             {
                 uint serno = (uint)(buffer[0] + (buffer[1] << 16));
                 string s = serno.ToString("0000000000");
@@ -689,7 +689,7 @@ namespace EvtaVel.Dialoge
             }
  
             // Systemzeit / Datum 
-            if (ccomm.GetCPUArray(CPUKommunikation.FeldTyp.DatumZeit, ref buffer, 100, 0, CPUKommunikation.CompletedInfo.Ausgabe.ProgressBar, 0).errorState != CPUKommunikation.Fehler.Fehlerfrei)
+            if (ccomm.GetCPUArray(CPUKommunikation.FeldTyp.DatumZeit, ref buffer, 100, 0, CPUKommunikation.CompletedInfo.Ausgabe.ProgressBar, 0).errorState != CommERROR.ERRORs.OK)
 			{
 				label3a.Text = Form1.res.GetString("txt213");
 				ccomm.CPUgefunden = false;
@@ -722,7 +722,7 @@ namespace EvtaVel.Dialoge
             if (!PINInaktiv)
             {
                 if (ccomm.GetPartOfCPUArray(CPUKommunikation.FeldTyp.PA, ref bfr, 300, 3, 45,
-                    CPUKommunikation.CompletedInfo.Ausgabe.ProgressBar).errorState == CPUKommunikation.Fehler.Fehlerfrei)
+                    CPUKommunikation.CompletedInfo.Ausgabe.ProgressBar).errorState == CommERROR.ERRORs.OK)
                 {
                     LeseErfolg = true;
                     this.label4a.Text = Math.Round(HardwareSpace.CPU.GetCPUValue(bfr, 11), 1).ToString("N1") + "V";

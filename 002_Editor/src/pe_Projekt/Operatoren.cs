@@ -89,7 +89,7 @@ namespace ProgrammSpace {
                     .Replace("\\n", "\n"), ti2.operand.Name, ti1.operand.Name);
                 AddError(str, true, this.iProgrammTeil, MacroKopieVom, ti2.MacroKopieVom);
             }
-            if(ti3.operand.art != Operand.Art.None && !ti3.operand.Wert.Einheit.IsCompatible(ti1.operand.Wert.Einheit))
+            if(ti3.operand.art != Operand.Art.Nichts && !ti3.operand.Wert.Einheit.IsCompatible(ti1.operand.Wert.Einheit))
             {
                 string str = string.Format(Form1.res.GetString("txt141")
                     .Replace("\\n", "\n"), ti3.operand.Name, ti1.operand.Name);

@@ -16,10 +16,10 @@ namespace EvtaVel.Datenlogger.Rohdaten
 
 		protected override void KopfdateienPrüfen()
 		{
-			Kopf kopfO = KopfsektorAusKopfdatei( true );
-			Kopf kopfK = KopfsektorAusKopfdatei( false );
+			Sektoren.Kopf kopfO = KopfsektorAusKopfdatei( true );
+			Sektoren.Kopf kopfK = KopfsektorAusKopfdatei( false );
 
-			Kopf kopf = Kopf.SucheAktuelleren(kopfO, kopfK);
+			Sektoren.Kopf kopf = Sektoren.Kopf.SucheAktuelleren(kopfO, kopfK);
 			if(kopf == null)
 			{
 				Exception exception = new OrdnerKopfdateienAusnahme( Karte.Ordner );

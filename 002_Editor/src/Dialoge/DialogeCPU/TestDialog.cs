@@ -192,7 +192,7 @@ namespace EvtaVel.Dialoge
 		private bool AktualisiereTestArray()
 		{
 			ushort[] arr = new ushort[186];
-			if( komm.GetCPUArray( CPUKommunikation.FeldTyp.TestArray, ref arr, 1000, 0 ).errorState != CPUKommunikation.FehlerTyp.Kein_Fehler )
+			if( komm.GetCPUArray( CPUKommunikation.FeldTyp.TestArray, ref arr, 1000, 0 ).errorState != CommERROR.ERRORs.OK )
 			{
 				MessageBox.Show( this, "Fehler beim lesen des Arrays!", Form1.res.GetString("txt212"), MessageBoxButtons.OK, MessageBoxIcon.Error );
 				return false;
@@ -213,7 +213,7 @@ namespace EvtaVel.Dialoge
 				this.checkBoxTestMode.Checked=false;
 				return;
 			}
-			if( komm.GetCPUArray( CPUKommunikation.FeldTyp.TestModSet, ref val, 1000 ).errorState != CPUKommunikation.FehlerTyp.Kein_Fehler )
+			if( komm.GetCPUArray( CPUKommunikation.FeldTyp.TestModSet, ref val, 1000 ).errorState != CommERROR.ERRORs.OK )
 			{
 				MessageBox.Show( this, "Fehler beim lesen des Test Zustandes!", Form1.res.GetString("txt212"), MessageBoxButtons.OK, MessageBoxIcon.Error );
 				this.checkBoxTestMode.Checked=false;

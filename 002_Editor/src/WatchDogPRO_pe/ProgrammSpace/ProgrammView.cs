@@ -56,7 +56,7 @@ namespace ProgrammSpace
 		protected ContextMenu contextMenu1;
 		protected ContextMenu RechteMaustasteContextMenu;
 		private System.Windows.Forms.Timer RenameTimer;
-		private Timer IZeitFunktionTimer;
+		private System.Windows.Forms.Timer IZeitFunktionTimer;
 		private System.Windows.Forms.Timer scrollTimer;
 
 		private TreeItem _itemUnterKursor = null;
@@ -369,7 +369,7 @@ namespace ProgrammSpace
 		protected override void OnItemDrag(ItemDragEventArgs e)
 		{
 			base.OnItemDrag (e);
-			if (this.GetProjekt().progModus != Form1.ProgModus.Edit)
+			if (this.GetProjekt().progModus != Form1.ProgModus.Programieren)
 			{
 				if (OnStatusBarMessage != null)
 					OnStatusBarMessage(this, String.Format(Form1.res.GetString("txt53"), this.GetProjekt().progModus.ToString()));
@@ -658,7 +658,7 @@ namespace ProgrammSpace
 
 		public void EinfügenAusZwischenablage()
 		{
-      if (this.GetProjekt().progModus != Form1.ProgModus.Edit || !this.IsDatenKompatibelInZwischenablage())
+      if (this.GetProjekt().progModus != Form1.ProgModus.Programieren || !this.IsDatenKompatibelInZwischenablage())
         return;
 
       try 
@@ -820,7 +820,7 @@ namespace ProgrammSpace
 			{
 				((TreeItem)this.SelectedNode).BeginEdit();
 			}
-			else if (this.projekt.progModus == Form1.ProgModus.Edit && ((TreeItem)this.SelectedNode).DataFlow == TreeItem.TTreeItemDataFlow.Input && ((TreeItem)this.SelectedNode).operand.art == Operand.Art.Nichts)
+			else if (this.projekt.progModus == Form1.ProgModus.Programieren && ((TreeItem)this.SelectedNode).DataFlow == TreeItem.TTreeItemDataFlow.Input && ((TreeItem)this.SelectedNode).operand.art == Operand.Art.Nichts)
 			{
 				this.SelectedNode.TreeView.LabelEdit = true;
 				((TreeItem)this.SelectedNode).SetOperand(new Konstante(0));
@@ -831,7 +831,7 @@ namespace ProgrammSpace
 
 		public bool IsGeradeEditerbar(TreeItem item)
 		{
-			if (this.GetProjekt().progModus == Form1.ProgModus.Edit && (item.DataType == TreeItem.TTreeItemDataTypes.Nichts && item.GetType() != typeof(MacroAufruf) || item.operand.art == Operand.Art.Konstante || item.operand.art == Operand.Art.Merker))
+			if (this.GetProjekt().progModus == Form1.ProgModus.Programieren && (item.DataType == TreeItem.TTreeItemDataTypes.NoData && item.GetType() != typeof(MacroAufruf) || item.operand.art == Operand.Art.Konstante || item.operand.art == Operand.Art.Merker))
 				return true;
 
 			return false;
@@ -1009,7 +1009,7 @@ namespace ProgrammSpace
 
 		public bool IsLoeschbar()
 		{
-			return this.GetProjekt().progModus == Form1.ProgModus.Edit && IsObjektAusgewaehlt();
+			return this.GetProjekt().progModus == Form1.ProgModus.Programieren && IsObjektAusgewaehlt();
 		}
 
 		public bool IsDatenKompatibelInZwischenablage()
@@ -1140,8 +1140,8 @@ namespace ProgrammSpace
 			this.contextMenu1 = new System.Windows.Forms.ContextMenu();
 			this.RechteMaustasteContextMenu = new System.Windows.Forms.ContextMenu();
 			this.RenameTimer = new System.Windows.Forms.Timer(this.components);
-			this.IZeitFunktionTimer = new Timer(this.components);
-			this.scrollTimer = new Timer(this.components);
+			this.IZeitFunktionTimer = new System.Windows.Forms.Timer(this.components);
+			this.scrollTimer = new System.Windows.Forms.Timer(this.components);
 			this.SuspendLayout();
 			// 
 			// RenameTimer

@@ -322,7 +322,7 @@ namespace EvtaVel.Datenlogger.Rohdaten.Sektoren
 				#region Eigenschaften
 
 				protected Texteintrag Texteintrag { get { return texteintrag; } }
-				protected int Startposition { get { return 12 + (Texteintrag.Elementindex * länge) + 12; } }
+				protected int Startposition { get { return Texteintrag.GetPosition( Position.Daten ); } }
 
 				#endregion Eigenschaften
 			}

@@ -40,6 +40,7 @@ namespace HardwareSpace
 
 
         public int ID { get { return pID; } }
+        string IModul.Name { get { return Name; } }
 
         public override ushort GetGruppe()
         {
@@ -426,7 +427,7 @@ namespace HardwareSpace
 
             ushort[] buffer = new ushort[1];
             CommERROR ce = komm.GetPartOfCPUArray(CPUKommunikation.FeldTyp.PA,ref buffer, 0, 1000, PAIndex + T20_PA_BUSKENNUNG, buffer.Length,CPUKommunikation.CompletedInfo.Ausgabe.Still);
-            return (ce.errorState == CommERROR.ErrorState.none) && _SetFeldbusTyp((byte)buffer[0]);
+            return (ce.errorState == CommERROR.ERRORs.OK) && _SetFeldbusTyp((byte)buffer[0]);
         }
 
         public override bool InitKonfig(ushort[] konfig, int index, ushort[] dlTexte, int dlTextIndex)
@@ -435,7 +436,7 @@ namespace HardwareSpace
             for (ushort i = 0; i < MaxItemsProKlase; i++)
             {
                 int variablenTyp = konfig[index + 1 + i / 4] >> (i % 4 * 4) & 0xF;
-                if (variablenTyp != (int)FeldbusItem.VariablenTypen.Leer)
+                if (variablenTyp != (int)FeldbusItem.VariablenTypen.T20_TYP_NOTUSED)
                 {
                     int adi = (konfig[index + T20_MK_WERTADRESSEN + i / 2] >> (i % 2 * 8)) & 0xFF;
                     FeldbusItem f;
@@ -452,7 +453,7 @@ namespace HardwareSpace
             for (ushort i = (ushort)MaxItemsProKlase; i < 110; i++)
             {
                 int variablenTyp = konfig[index + 1 + i / 4] >> (i % 4 * 4) & 0xF;
-                if (variablenTyp != (int)FeldbusItem.VariablenTypen.Leer)
+                if (variablenTyp != (int)FeldbusItem.VariablenTypen.T20_TYP_NOTUSED)
                 {
                     int adi = (konfig[index + T20_MK_WERTADRESSEN + i / 2] >> (i % 2 * 8)) & 0xFF;
                     FeldbusItem f;

@@ -1015,7 +1015,7 @@ namespace EvtaVel.Dialoge
 				this.zedGraphControl1.Cursor = this.Cursor = Cursors.WaitCursor;
 				CommERROR val = Form1.form.komm.GetCPUArray(CPUKommunikation.FeldTyp.Programm, ref programm, 1000, Operator.CalculateProgrammIndex());
 				this.zedGraphControl1.Cursor = this.Cursor = Cursors.Arrow;
-				if (val.errorState == CommERROR.States.sOkay)
+				if (val.errorState == CommERROR.ERRORs.OK)
 				{
 					//Ist das Programm auf der CPU mit dem von WatchDogPRO uebereinstimmend?
 					data = Operator.Make();
@@ -1237,6 +1237,15 @@ namespace EvtaVel.Dialoge
 			//Transformation von Pixel auf Eingabewert
 			this.zedGraphControl1.GraphPane.ReverseTransform(new PointF(e.X,e.Y), out MouseX, out MouseY);
 			MouseY = Math.Round(MouseY, this.numericUpDownMin.DecimalPlaces);
+		}
+
+		/// <summary>
+		/// Zeit und Wert des Punktes unter der Maus anzeigen
+		/// </summary>
+		private string zedGraphControl1_PointValueEvent(ZedGraphControl sender, GraphPane pane, CurveItem curve, int iPt)
+		{
+			PointPair p = curve.Points[iPt];
+			return p.X.ToString("N1") + "s: " + new GFloat((float)p.Y, einheit).ToString();
 		}
 
 		/// <summary>

@@ -104,7 +104,7 @@ namespace EvtaVel.Datenlogger.Rohdaten.Dateien
         {
             get
             {
-                return string.Format("{0}\\{1}", ordner, name);
+                return Path.Combine(ordner, name);
             }
         }
 

@@ -96,7 +96,7 @@ namespace EvtaVel.Datenlogger.Rohdaten
             CheckAbbruch();
 
             // Daten-/Ereignisdateien aktualisieren
-            foreach (Daten datei in Datendateien)
+            foreach (Dateien.Daten datei in Datendateien)
             {
                 if (datei != null)
                 {

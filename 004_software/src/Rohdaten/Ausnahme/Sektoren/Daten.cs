@@ -32,6 +32,18 @@ namespace EvtaVel.Datenlogger.Rohdaten.Sektoren
 		#endregion private
 	}
 
+	internal class SektorPrüfsummeAusnahme : SektorAusnahme
+	{
+		public SektorPrüfsummeAusnahme(string ordner, string name, long nummer)
+			: base( ordner, name, nummer, string.Format( Texte.Status.GetString( typeof( SektorPrüfsummeAusnahme ).Name ), ordner, name, nummer ) ) { }
+	}
+
+	internal class SektorKennungAusnahme : SektorAusnahme
+	{
+		public SektorKennungAusnahme(string ordner, string name, long nummer, byte ist, byte soll)
+			: base( ordner, name, nummer, string.Format( Texte.Status.GetString( typeof( SektorKennungAusnahme ).Name ), ordner, name, nummer, ist.ToString( "X2" ), soll.ToString( "X2" ) ) ) { }
+	}
+
 	internal class DatensektorZykluszählerAusnahme : SektorAusnahme
 	{
 		private uint ist = default(uint), soll = default(uint);

@@ -142,7 +142,7 @@ namespace EvtaVel.Datenlogger.Rohdaten
     public KarteTyp Typ
     {
       get { return _Karte.Typ; }
-      set { Enum.IsDefined(typeof(KarteTyp), value); _Karte.Typ = value; }
+      set { if(!Enum.IsDefined(typeof(KarteTyp), value)) throw new ArgumentOutOfRangeException("Typ"); _Karte.Typ = value; }
     }
 
 

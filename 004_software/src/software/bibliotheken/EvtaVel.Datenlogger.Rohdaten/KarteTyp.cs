@@ -4,6 +4,7 @@ namespace EvtaVel.Datenlogger.Rohdaten
   //KarteTyp
   public enum KarteTyp : byte
   {
+    Unbekannt = 0x00,
     Datenlogger = 0x11,
     Applikation = 0x22,
     Firmware = 0x33,

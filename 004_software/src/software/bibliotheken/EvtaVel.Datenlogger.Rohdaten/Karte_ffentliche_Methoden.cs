@@ -89,7 +89,7 @@ namespace EvtaVel.Datenlogger.Rohdaten
     //GetKarteTypAlsText
     public static String GetKarteTypAlsText(KarteTyp typ)
     {
-      String name = Enum.IsDefined(typeof(KarteTyp), typ) ? String.Format("KarteTyp.{0}", typ.ToString()) : "KarteTyp.unbekannt";
+      String name = Enum.IsDefined(typeof(KarteTyp), typ) ? String.Format("KarteTyp.{0}", typ.ToString()) : "KarteTyp.Unbekannt";
 
       return Texte.Status.GetString(name);
     }

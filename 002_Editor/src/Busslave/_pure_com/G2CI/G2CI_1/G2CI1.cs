@@ -236,7 +236,7 @@ namespace HardwareSpace
 		{
 			base.GetObjectData(si, c);
 			si.AddValue("MBer", Bereich);
-			si.AddValue("IWandler", StromWandlerKoefizient);
+			si.AddValue("IWandler", (object)StromWandlerKoefizient);
 		}
 
 

@@ -108,7 +108,7 @@ namespace ProgrammSpace
 
             (Nodes[0] as TreeItem).operand.SetWertebereich(new CWertebereich(0, 1, 1), false);
 
-            if (opMin.operand.art != Operand.Art.AusgangMussAngeschlossenWerden)
+            if (opMin.operand.art != Operand.Art.Nichts)
                 if (!opMin.operand.Wert.Einheit.IsCompatible(opWert.operand.Wert.Einheit))
                 {
                     string s = String.Format(Form1.res.GetString("txt141").Replace("\\n", "\n"), opMin.operand.Name, opWert.operand.Name);

@@ -345,7 +345,7 @@ namespace ProgrammSpace
         public override ContextMenu GetPopupMenu()
         {
             ContextMenu pop;
-            if (this.GetProgModus() == Form1.ProgModus.Edit)
+            if (this.GetProgModus() == Form1.ProgModus.Programieren)
             {
                 pop = popupMenu;
                 MenuItem mi = pop.MenuItems[pop.MenuItems.Count - 1];
@@ -383,7 +383,7 @@ namespace ProgrammSpace
                      Minimum, Maximum, interval, windowStart, operand.wertebereich.max >= 0x8000 || operand.wertebereich.min <= -0x8000, 
                      GetProjekt().GetCPU().GetVersion() >= 0x200);
                 samDialog.ShowDialog(Form1.form);
-                if ( GetProgModus() == Form1.ProgModus.Edit && samDialog.DialogResult == DialogResult.OK)
+                if ( GetProgModus() == Form1.ProgModus.Programieren && samDialog.DialogResult == DialogResult.OK)
                 {
                     OnBeforeChange(this, new ItemChangedInfo(ItemChangedInfo.Art.Changed));
                     this.anzeigeWertebereich = samDialog.wertebereich;
@@ -551,7 +551,7 @@ namespace ProgrammSpace
 
         protected void _TimerGelesenCB(ushort[] array, CommERROR resultat, FeldTyp typ)
         {
-            if ( resultat.errorState != ErrorState.KeinErr ) 
+            if ( resultat.errorState != CommERROR.ERRORs.OK ) 
                 return;
             if (typ == FeldTyp.Programm)
             {

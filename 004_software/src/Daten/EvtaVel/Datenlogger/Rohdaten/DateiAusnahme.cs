@@ -1,4 +1,4 @@
-using Texte = EvtaVel.Datenlogger.Rohdaten.Dateien.Properties.Resources;
+using Texte = EvtaVel.Datenlogger.Rohdaten.Properties.Resources;
 
 namespace EvtaVel.Datenlogger.Rohdaten.Dateien
 {

@@ -46,14 +46,14 @@ namespace EvtaVel.Datenlogger.Rohdaten.Sektoren
         }
 
         /// <seealso cref="Datenkopf(Daten, bool)"/>
-        public Datenkopf(Daten datei) : this(datei, true)
+        public Datenkopf(Dateien.Daten datei) : this(datei, true)
         {
         }
 
         /// <exception cref="SektorKennungAusnahme">Wenn die Kennung falsch ist.</exception>
         /// <seealso cref="GetSektornummer"/>
         /// <seealso cref="KennungWert"/>
-        public Datenkopf(Daten datei, bool original) : base(datei, GetSektornummer(original))
+        public Datenkopf(Dateien.Daten datei, bool original) : base(datei, GetSektornummer(original))
         {
             if (this.KennungWert != kennungwert)
             {
@@ -276,7 +276,7 @@ namespace EvtaVel.Datenlogger.Rohdaten.Sektoren
 
         /// <seealso cref="Sektor.Schreiben"/>
         /// <seealso cref="Datenkopf(bool, uint, ushort, uint, KarteTyp, ushort, uint, DatenBitfeld, uint, uint)"/>
-        public static void Aktualisieren(bool original, _Karte karte, Daten datei, bool kennungbit, ushort fileindex, DatenBitfeld datenfilebitfeld)
+        public static void Aktualisieren(bool original, _Karte karte, Dateien.Daten datei, bool kennungbit, ushort fileindex, DatenBitfeld datenfilebitfeld)
         {
             Datenkopf kopfsektor = new Datenkopf(kennungbit, karte.Applikationskennung, fileindex, (uint)karte.Datum, karte.Typ, datei.Index, (uint)karte.Formatierungsdatum, datenfilebitfeld, karte.CPUSeriennummer, karte.Zykluszähler);
             kopfsektor.Schreiben(datei, GetSektornummer(original));

@@ -126,7 +126,7 @@ namespace HardwareSpace
         public override void GetObjectData(SerializationInfo si, StreamingContext c)
         {
             base.GetObjectData(si, c);
-            si.AddValue("IWandler", StromWandlerKoefizient);
+            si.AddValue("IWandler", (object)StromWandlerKoefizient);
         }
         public override bool InitKonfig(ushort[] konfig, int index, ushort[] dlTexte, int dlTextIndex)
         {
@@ -137,7 +137,7 @@ namespace HardwareSpace
                     bereich = i;          
                     CWertebereich w = new CWertebereich(0, (decimal)dBereiche[i], (Nodes[0] as WertItem).operand.wertebereich.auflösung);
                     UInt32 StromWandlerKoefizient = Helpers.ToUInt32(konfig[index + 2], konfig[index + 1]);
-                    this.StromWandlerKoefizient = StromWandlerKoefizient;
+                    this.StromWandlerKoefizient = (GFloat)StromWandlerKoefizient;
                     foreach (WertItem w1 in Nodes)
                     {
                         w1.operand.OriginalWertebereich = w;

@@ -1,0 +1,196 @@
+// Stand-in for the WatchDog PRO CPU (a device), written from the editor's CpuComm code (Komm.cs, TCPIPComm.cs,
+// RS232Comm.cs): listens on 127.0.0.1:<port>, keeps one word array per array code (FeldTyp) and answers each frame
+// with the editor's own frame check (CRC.cs, linked). Run, Stop, Reset, PIN and the hardware scan act on the arrays.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using EvtaVel.CpuComm;
+
+static class CpuStandIn
+{
+	// Array codes (CPUKommunikation.FeldTyp)
+	const int PINCode = 1, CPUBefehl = 2, DatumZeit = 3, Merker = 6, PA = 7, FehlerInfo = 9, PAModule = 15, Status = 17;
+	const int MAX_DATA_WORDS = 24;
+
+	static Dictionary<int, ushort[]> felder = new Dictionary<int, ushort[]>();
+	static List<ushort> modulListe = new List<ushort>();
+	static int pin = -1;
+	static DateTime scanEnde = DateTime.MaxValue;
+
+	static void Main(string[] args)
+	{
+		int port = 5000;
+		ushort cpuVersion = 0;
+		List<ushort> module = new List<ushort>();
+		for (int i = 0; i < args.Length; i++)
+			switch (args[i])
+			{
+				case "--cpu": cpuVersion = Zahl(args[++i]); break;
+				case "--pin": pin = Zahl(args[++i]); break;
+				case "--module":
+					foreach (string m in args[++i].Split(','))
+					{
+						string[] gv = m.Split(':');
+						module.Add(Zahl(gv[0]));
+						module.Add(gv.Length > 1 ? Zahl(gv[1]) : (ushort)0);
+					}
+					break;
+				default: port = int.Parse(args[i]); break;
+			}
+		// Modulliste wie BenötigteModule: (GrID, Version)-Paare, die CPU (GrID 1) zuerst, 0-terminiert
+		modulListe.Add(1);
+		modulListe.Add(cpuVersion);
+		modulListe.AddRange(module);
+		Feld(Status, 4)[0] = (ushort)(pin >= 0 ? 0x22 : 0x02);	// Remote, Stop; PIN fehlt, wenn einer gesetzt ist
+		Feld(PA, 16)[1] = cpuVersion;
+		Feld(PA, 16)[4] = 0x0200;	// Firmware-Hauptversion 2
+		Feld(FehlerInfo, 6);
+
+		TcpListener server = new TcpListener(IPAddress.Loopback, port);
+		server.Start();
+		Console.WriteLine("CPU-Stand-in auf 127.0.0.1:" + port);
+		while (true)
+			using (TcpClient client = server.AcceptTcpClient())
+			{
+				Console.WriteLine("Verbunden: " + client.Client.RemoteEndPoint);
+				try { Bedienen(client.GetStream()); }
+				catch (IOException) { }
+				Console.WriteLine("Getrennt.");
+			}
+	}
+
+	static ushort Zahl(string s)
+	{
+		return s.StartsWith("0x") ? Convert.ToUInt16(s.Substring(2), 16) : ushort.Parse(s);
+	}
+
+	static ushort[] Feld(int typ, int länge)
+	{
+		ushort[] f;
+		if (!felder.TryGetValue(typ, out f)) f = new ushort[0];
+		if (f.Length < länge) Array.Resize(ref f, länge);
+		return felder[typ] = f;
+	}
+
+	static bool Lesen(Stream s, byte[] puffer, int ab, int anzahl)
+	{
+		for (int n; anzahl > 0; ab += n, anzahl -= n)
+			if ((n = s.Read(puffer, ab, anzahl)) <= 0) return false;
+		return true;
+	}
+
+	static void Bedienen(Stream s)
+	{
+		byte[] rx = new byte[100];
+		while (Lesen(s, rx, 0, 2))
+		{
+			// wie die Empfänger des Editors: unpassende Länge => byteweise neu synchronisieren
+			while ((rx[1] & 0x3F) < 2 || (rx[1] & 0x3F) > 27)
+			{
+				rx[0] = rx[1];
+				if (!Lesen(s, rx, 1, 1)) return;
+			}
+			if (!Lesen(s, rx, 2, 2 * (rx[1] & 0x3F) + 1)) return;
+			if (CRC.FehlerPrüfen(rx, CRC.GetIndex(rx)).errorState != CommERROR.ERRORs.OK)
+			{
+				Console.WriteLine("Prüfsumme falsch: " + BitConverter.ToString(rx, 0, 2 * (rx[1] & 0x3F) + 3));
+				continue;
+			}
+			byte[] tx = Antwort(rx);
+			CRC.CRCsGenerieren(tx);
+			s.Write(tx, 0, 2 * tx[1] + 3);
+		}
+	}
+
+	static byte[] Antwort(byte[] rx)
+	{
+		int typ = rx[0] & 0x7F, index = CRC.GetIndex(rx);
+		byte[] tx = new byte[100];
+		tx[0] = rx[0];
+		tx[2] = rx[2];
+		tx[3] = rx[3];
+		tx[1] = 2;
+		if ((rx[0] & 0x80) != 0)
+		{
+			int n = CRC.GetDataLength(rx);
+			ushort[] f = Feld(typ, index + n);
+			for (int i = 0; i < n; i++)
+				f[index + i] = (ushort)(rx[4 + 2 * i] | rx[5 + 2 * i] << 8);
+			if (index == 0) Console.WriteLine("Feld " + typ + " wird geschrieben");
+			if (typ == CPUBefehl) Befehl(f[0]);
+			if (typ == PINCode) PIN(f[0]);
+			return tx;
+		}
+		if (DateTime.Now >= scanEnde)
+		{
+			// Hardware-Scan fertig: gefundene Module eintragen
+			ushort[] pm = Feld(PAModule, 400);
+			Array.Clear(pm, 0, pm.Length);
+			modulListe.CopyTo(pm);
+			Feld(Status, 4)[0] &= 0xFFF7;
+			scanEnde = DateTime.MaxValue;
+		}
+		if (typ == DatumZeit)
+		{
+			DateTime t = DateTime.Now;
+			ushort[] d = Feld(DatumZeit, 4);
+			d[0] = (ushort)(t.Year - 2000);
+			d[1] = (ushort)(t.Month << 8 | t.Day);
+			d[2] = (ushort)t.Hour;
+			d[3] = (ushort)(t.Minute << 8 | t.Second);
+		}
+		ushort[] w = Feld(typ, index + MAX_DATA_WORDS);
+		for (int i = 0; i < MAX_DATA_WORDS; i++)
+		{
+			tx[4 + 2 * i] = (byte)w[index + i];
+			tx[5 + 2 * i] = (byte)(w[index + i] >> 8);
+		}
+		tx[1] = MAX_DATA_WORDS + 2;
+		return tx;
+	}
+
+	// CPUBefehl: 1 Run, 2 Stop, 4 Reset, 16 Hardware einlesen
+	static void Befehl(ushort befehl)
+	{
+		ushort[] status = Feld(Status, 4);
+		Console.WriteLine("Befehl " + befehl);
+		switch (befehl)
+		{
+			case 1: status[0] |= 1; break;
+			case 2: status[0] &= 0xFFFE; break;
+			case 4:
+				// Neustart: Fehler, Fehlerinfo und Merker gelöscht
+				status[0] &= 0x00E7;
+				status[1] = status[2] = status[3] = 0;
+				Array.Clear(Feld(FehlerInfo, 6), 0, 6);
+				Array.Clear(Feld(Merker, 0), 0, Feld(Merker, 0).Length);
+				break;
+			case 16:
+				status[0] |= 8;
+				scanEnde = DateTime.Now.AddSeconds(1);
+				break;
+		}
+	}
+
+	// [pin] schaltet frei, [pin | 0x8000] setzt einen neuen PIN
+	static void PIN(ushort wert)
+	{
+		if ((wert & 0x8000) != 0) pin = wert & 0x7FFF;
+		else if (wert != pin) return;
+		Feld(Status, 4)[0] &= 0xFFDF;
+	}
+}
+
+namespace EvtaVel.CpuComm
+{
+	// Nur was das verlinkte CRC.cs vom CommERROR des Editors braucht (dieser steht in TCPIPComm.cs mit Form1 & Co.).
+	public class CommERROR
+	{
+		public enum ERRORs { OK, ErrorOnOpen, CRCFehler, TimeOut, IDFehlerFlag, IndexFehler, LängeFalsch, Bussy, LowLevel }
+		public ERRORs errorState;
+		public CommERROR(ERRORs err) { errorState = err; }
+		public CommERROR(ERRORs err, byte[] txArray, byte[] rxArray) { errorState = err; }
+	}
+}
