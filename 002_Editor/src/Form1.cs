@@ -11,7 +11,7 @@ namespace EvtaVel
 	/// <summary>
 	/// Das Hauptfenster des Editors WatchDog PRO.
 	/// </summary>
-	public class Form1 : System.Windows.Forms.Form
+	public partial class Form1 : System.Windows.Forms.Form
 	{
 		public enum ProgModus
 		{
@@ -43,6 +43,12 @@ namespace EvtaVel
 		public DockPanel dockPanel1;
 		public ToolStripComboBox comboBoxItem_Modus;
 		private MenuStrip menuStrip1;
+		private ToolStripMenuItem menuDatei;
+		private ToolStripMenuItem menuBearbeiten;
+		private ToolStripMenuItem menuAnsicht;
+		private ToolStripMenuItem menuProjekt;
+		private ToolStripMenuItem menuCPU;
+		private ToolStripMenuItem menuExtras;
 		private ToolStrip toolStrip1;
 		private StatusStrip statusStrip1;
 		private ToolStripStatusLabel statusLabel;
@@ -52,6 +58,10 @@ namespace EvtaVel
 			form = this;
 			InitializeComponent();
 			Text = res.GetString("NameDerAnwendung");
+			InitializeProgramm();
+			InitializeDrucken();
+			InitializeCPU();
+			InitializeSimulation();
 		}
 
 		[STAThread]
@@ -97,6 +107,12 @@ namespace EvtaVel
 		private void InitializeComponent()
 		{
 			this.menuStrip1 = new System.Windows.Forms.MenuStrip();
+			this.menuDatei = new System.Windows.Forms.ToolStripMenuItem();
+			this.menuBearbeiten = new System.Windows.Forms.ToolStripMenuItem();
+			this.menuAnsicht = new System.Windows.Forms.ToolStripMenuItem();
+			this.menuProjekt = new System.Windows.Forms.ToolStripMenuItem();
+			this.menuCPU = new System.Windows.Forms.ToolStripMenuItem();
+			this.menuExtras = new System.Windows.Forms.ToolStripMenuItem();
 			this.toolStrip1 = new System.Windows.Forms.ToolStrip();
 			this.comboBoxItem_Modus = new System.Windows.Forms.ToolStripComboBox();
 			this.statusStrip1 = new System.Windows.Forms.StatusStrip();
@@ -109,7 +125,20 @@ namespace EvtaVel
 			// 
 			// menuStrip1
 			// 
+			this.menuStrip1.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
+			this.menuDatei,
+			this.menuBearbeiten,
+			this.menuAnsicht,
+			this.menuProjekt,
+			this.menuCPU,
+			this.menuExtras});
 			this.menuStrip1.Name = "menuStrip1";
+			this.menuDatei.Text = "&Datei";
+			this.menuBearbeiten.Text = "&Bearbeiten";
+			this.menuAnsicht.Text = "&Ansicht";
+			this.menuProjekt.Text = "&Projekt";
+			this.menuCPU.Text = "&CPU";
+			this.menuExtras.Text = "E&xtras";
 			// 
 			// toolStrip1
 			// 

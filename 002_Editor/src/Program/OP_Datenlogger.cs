@@ -105,6 +105,7 @@ namespace ProgrammSpace
 				{
 					d = new DLDialog(text1,text2, TelNr, GetProjekt().GetProgrammViewTelNummern());
 				}
+				d.ShowDialog();
 
 				if(d.DialogResult!=DialogResult.OK)
 					break;
