@@ -36,12 +36,12 @@ namespace Utils.MessageBoxExLib
 				dialog.StartPosition = FormStartPosition.CenterParent;
 				dialog.AutoSize = true;
 				dialog.AutoSizeMode = AutoSizeMode.GrowAndShrink;
-				FlowLayoutPanel inhalt = new FlowLayoutPanel { FlowDirection = FlowDirection.TopDown, AutoSize = true, Padding = new Padding(10) };
-				FlowLayoutPanel zeile = new FlowLayoutPanel { AutoSize = true };
+				FlowLayoutPanel inhalt = new FlowLayoutPanel { FlowDirection = FlowDirection.TopDown, WrapContents = false, AutoSize = true, Padding = new Padding(10) };
+				FlowLayoutPanel zeile = new FlowLayoutPanel { WrapContents = false, AutoSize = true };
 				if (Icon == MessageBoxExIcon.Question)
 					zeile.Controls.Add(new PictureBox { Image = SystemIcons.Question.ToBitmap(), Size = new Size(32, 32) });
 				zeile.Controls.Add(new Label { Text = Text, AutoSize = true, MaximumSize = new Size(450, 0) });
-				FlowLayoutPanel knopfzeile = new FlowLayoutPanel { AutoSize = true, Anchor = AnchorStyles.Right };
+				FlowLayoutPanel knopfzeile = new FlowLayoutPanel { WrapContents = false, AutoSize = true, Anchor = AnchorStyles.Right };
 				foreach (KeyValuePair<string, string> k in knöpfe)
 				{
 					Button knopf = new Button { Text = k.Key, AutoSize = true, Tag = k.Value };

@@ -21,7 +21,7 @@ namespace WatchDogPRO.Tests.Deinstall
 				Directory.CreateDirectory(o);
 				File.WriteAllText(Path.Combine(o, "projekt.txt"), "x");
 			}
-			Assembly cleaner = Assembly.LoadFrom(Path.Combine(Path.GetDirectoryName(typeof(DeinstallTests).Assembly.Location), "Deinstall.exe"));
+			Assembly cleaner = Assembly.Load("Deinstall");
 			cleaner.EntryPoint.Invoke(null, new object[] { new string[0] });
 			foreach (string o in ordner)
 				Assert.False(Directory.Exists(o), o);

@@ -8,7 +8,7 @@ namespace EvtaVel
 	/// Simulation. Standardfloat: Bit 31..16 Mantisse (short), Bit 15..8 Zehnerexponent (sbyte), Bit 7..0 = 0;
 	/// normiert ist 3276 < |Mantisse| <= 32760, Exponent 0x7F heißt Überlauf (MaxNr).
 	/// </summary>
-	public static class Abarbeitung
+	public static partial class Abarbeitung
 	{
 		#region Speicher der Simulation
 		// wie kompiliert in die CPU geladen (der Programmzyklus schreibt Werte, Merker und Timer)
@@ -29,6 +29,7 @@ namespace EvtaVel
 			Array.Clear(Merker, nrHaftmerker, Merker.Length - nrHaftmerker);
 			Array.Clear(Werte, 0, Werte.Length);
 			Array.Clear(Timerwerte, 0, Timerwerte.Length);
+			Array.Clear(Zustand, 0, Zustand.Length);
 		}
 
 		public static uint GetMerkerValue(ushort wertIndex)

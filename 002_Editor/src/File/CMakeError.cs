@@ -66,9 +66,9 @@ namespace EvtaVel
 		{
 			BaloonFenster.Hide();
 			BaloonFenster.Controls.Clear();
-			FlowLayoutPanel inhalt = new FlowLayoutPanel { FlowDirection = FlowDirection.TopDown, AutoSize = true, Padding = new Padding(4) };
+			FlowLayoutPanel inhalt = new FlowLayoutPanel { FlowDirection = FlowDirection.TopDown, WrapContents = false, AutoSize = true, Padding = new Padding(4) };
 			inhalt.Controls.Add(new Label { Text = Fehlertext, AutoSize = true, MaximumSize = new Size(400, 0) });
-			FlowLayoutPanel knöpfe = new FlowLayoutPanel { AutoSize = true };
+			FlowLayoutPanel knöpfe = new FlowLayoutPanel { WrapContents = false, AutoSize = true };
 			foreach (string option in optionen ?? new string[0])
 			{
 				Button knopf = new Button { Text = option, AutoSize = true };
