@@ -84,6 +84,14 @@ namespace EvtaVel
 			menuStrip1.Enabled = true;
 		}
 
+		/// <summary>
+		/// Übernimmt ein Projekt (neu, geöffnet, nach Undo/Redo oder von der CPU gelesen) in das Fenster.
+		/// </summary>
+		public void ProjektAnzeigen(IProjekt neu)
+		{
+			projekt = neu;
+		}
+
 		public bool SyntaxCheck()
 		{
 			return projekt != null && projekt.Kompilieren();

@@ -61,20 +61,20 @@ namespace EvtaVel
 						Bit(a, id == 1 ? !g && !k : id == 2 ? g || k : id == 3 ? g : id == 4 ? !k : id == 5 ? k : !g);
 						break;
 					}
-					case 7: case 8: case 9:	// Eingang, Grenze (Over: Max, sonst Min), Hysterese bzw. Max, Delay, Start, Freigabe
+					case 7: case 8: case 9:	// Over, Under, Window (meldet: im Fenster): Eingang, Max/Min, Min/Max, Delay, Start, Freigabe
 					{
 						uint g1 = Lesen(e + 3), g2 = Lesen(e + 6);
-						bool verletzt = id == 7 ? StdGroesser(x, g1) : StdKleiner(x, g1) || id == 9 && StdGroesser(x, g2);
-						bool zurück = id == 9 || !Da(e + 6) ? !verletzt : id == 7 ? StdKleiner(x, g2) : StdGroesser(x, g2);
+						bool melden = id == 7 ? StdGroesser(x, g1) : id == 8 ? StdKleiner(x, g1) : !StdKleiner(x, g1) && !StdGroesser(x, g2);
+						bool zurück = id == 9 || !Da(e + 6) ? !melden : id == 7 ? StdKleiner(x, g2) : StdGroesser(x, g2);
 						if (Da(e + 15) && !Bit(e + 15))
 							z[pos] = z[pos + 1] = z[pos + 2] = 0;
 						else
 						{
-							z[pos + 1] = verletzt ? z[pos + 1] + ms : 0;
+							z[pos + 1] = melden ? z[pos + 1] + ms : 0;
 							z[pos + 2] += ms;
 							if (zurück)
 								z[pos] = 0;
-							else if (verletzt && z[pos + 1] >= Ms(e + 9) && z[pos + 2] >= Ms(e + 12))
+							else if (melden && z[pos + 1] >= Ms(e + 9) && z[pos + 2] >= Ms(e + 12))
 								z[pos] = 1;
 						}
 						Bit(a, z[pos] != 0);
