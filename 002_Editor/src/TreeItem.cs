@@ -85,7 +85,7 @@ namespace ProgrammSpace
 		}	
 
 		public TreeItem(SerializationInfo i, StreamingContext context):this(i.GetString("ItemName"), (TTreeItemDataFlow)i.GetInt32("DataFlow"), (TTreeItemDataTypes)i.GetInt32("DataType"), i.GetInt32("ImageIndex"), (bool)i.GetBoolean("obligat")){
-			operand = (Operand)i.GetValue("operand", typeof(Operand));
+			operand = (Operand)i.GetValue("operand", typeof(object)); // Mono: ein nachgereichter Verweis passt nur zum eigenen Typ
 
 			this.Flag = (bool)i.GetBoolean("Flag");
 			this.nodeList = (ArrayList)i.GetValue("Nodes", typeof(ArrayList));
@@ -330,8 +330,8 @@ namespace ProgrammSpace
 		public virtual void GetObjectData(SerializationInfo si, StreamingContext c)
 		{
 			si.AddValue("ItemName", ItemName);
-			si.AddValue("DataFlow", DataFlow);
-			si.AddValue("DataType", DataType);
+			si.AddValue("DataFlow", (int)DataFlow); // Monos SoapFormatter liest eine Aufzählung in ISerializable nicht zurück
+			si.AddValue("DataType", (int)DataType);
 			si.AddValue("ImageIndex", this.ImageIndex);
 			si.AddValue("operand", operand);
 			si.AddValue("obligat", OperandObligatorisch);

@@ -1140,8 +1140,8 @@ namespace EvtaVel
 				Name					= info.GetString("AppName");
 				Anwendung				= (ArrayList)info.GetValue("AppAnwendung", typeof(ArrayList));
 				hardwareView			= (HardwareView)info.GetValue("ApphardwareView",typeof(HardwareView)); 
-				modus					= (Form1.ProgModus)info.GetValue("Appmodus", typeof(Form1.ProgModus));
-				SimulationDateTime		= (DateTime)info.GetValue("AppSimDateTime", typeof(DateTime));
+				modus					= (Form1.ProgModus)info.GetInt32("Appmodus");
+				SimulationDateTime		= new DateTime(info.GetInt64("AppSimDateTime"));
 				fSimulationSystemTime   = info.GetBoolean("AppfSimSysTime");
 				eigenschaften			= (ProjektEigenschaften)info.GetValue("AppEigenschaften", typeof(ProjektEigenschaften));
 				ErstelltMit	= (Version)info.GetValue("AppErstelltMit", typeof(Version));
@@ -1167,8 +1167,8 @@ namespace EvtaVel
 			info.AddValue("AppName",Name);
 			info.AddValue("ApphardwareView",hardwareView); 
 			info.AddValue("AppAnwendung",Anwendung);
-			info.AddValue("Appmodus",modus);
-			info.AddValue("AppSimDateTime", SimulationDateTime);
+			info.AddValue("Appmodus",(int)modus); // Monos SoapFormatter liest eine Aufzählung in ISerializable nicht zurück
+			info.AddValue("AppSimDateTime", SimulationDateTime.Ticks); // Monos SoapFormatter liest kein xsd:dateTime
 			info.AddValue("AppfSimSysTime", fSimulationSystemTime);
 			info.AddValue("AppEigenschaften",eigenschaften);
 			info.AddValue("AppErstelltMit", ErstelltMit);
@@ -2471,7 +2471,7 @@ namespace EvtaVel
 				{ }
 				try
 				{
-					Datum = info.GetDateTime("Datum");
+					Datum = new DateTime(info.GetInt64("Datum"));
 					if(this.Datum < DateTimePicker.MinDateTime) Datum = DateTimePicker.MinDateTime;
 					if(this.Datum > DateTimePicker.MaxDateTime) Datum = DateTimePicker.MaxDateTime;
 				}
@@ -2515,7 +2515,7 @@ namespace EvtaVel
 				info.AddValue("Titel", Titel);
 				info.AddValue("Version", Version);
 				info.AddValue("Bearbeiter", Bearbeiter);
-				info.AddValue("Datum", Datum);
+				info.AddValue("Datum", Datum.Ticks);
 				info.AddValue("Firma", Firma);
 				info.AddValue("Beschr", sBeschreibung);
 				info.AddValue("Logo", Logo);

@@ -137,7 +137,7 @@ namespace HardwareSpace
 
 		public virtual void GetObjectData(System.Runtime.Serialization.SerializationInfo si, System.Runtime.Serialization.StreamingContext c)
 		{
-			si.AddValue("Typ", Typ);
+			si.AddValue("Typ", (int)Typ);
 			si.AddValue("ImageIndex", imageIndex);
 			ArrayList list = new ArrayList(Nodes);
 			si.AddValue("Nodes", list);

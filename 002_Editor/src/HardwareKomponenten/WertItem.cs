@@ -62,7 +62,7 @@ namespace HardwareSpace
 		public WertItem(System.Runtime.Serialization.SerializationInfo i, System.Runtime.Serialization.StreamingContext context)
 			: base(i, context)
 		{
-			operand = (HardwareOperand)i.GetValue("operand", typeof(Operand));
+			operand = (HardwareOperand)i.GetValue("operand", typeof(object));
 			defaultEinheit = (CEinheit)i.GetValue("defaultEinheit", typeof(CEinheit));
 
 			Konstruktor(operand.Name);

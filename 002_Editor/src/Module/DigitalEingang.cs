@@ -53,13 +53,13 @@ namespace HardwareSpace
             : base(i, context)
         {
             popupMenu.MenuItems.Add(Form1.res.GetString("txt234"), new System.EventHandler(this.LatchKonfigCallBack));
-            this.eingangKonfiguration = (EingangsKonfigurationen)i.GetValue("EKonf", typeof(EingangsKonfigurationen));
+            this.eingangKonfiguration = (EingangsKonfigurationen)i.GetInt32("EKonf");
         }
 
         public new void GetObjectData(SerializationInfo si, StreamingContext c)
         {
             base.GetObjectData(si, c);
-            si.AddValue("EKonf", this.eingangKonfiguration);
+            si.AddValue("EKonf", (int)this.eingangKonfiguration);
         }
 
         private void LatchKonfigCallBack(object sender, System.EventArgs e)

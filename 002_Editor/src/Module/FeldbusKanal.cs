@@ -120,7 +120,7 @@ namespace HardwareSpace
             : base(i, context)
         {
             ADI = i.GetUInt16("ADI");
-            this._variablenTyp = (VariablenTypen)i.GetValue("vtyp", typeof(VariablenTypen));
+            this._variablenTyp = (VariablenTypen)i.GetInt32("vtyp");
             this.IsBigEndian = i.GetBoolean("BigE");
 
             if (operand.IsInput)
@@ -140,7 +140,7 @@ namespace HardwareSpace
         {
             base.GetObjectData(si, c);
             si.AddValue("ADI", ADI);
-            si.AddValue("vtyp", _variablenTyp);
+            si.AddValue("vtyp", (int)_variablenTyp);
             si.AddValue("BigE", this._IsBigEndian);
         }
 

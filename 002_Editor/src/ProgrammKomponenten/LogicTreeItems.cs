@@ -28,7 +28,7 @@ namespace ProgrammSpace
 		{
 			popupMenu.MenuItems.Add(EvtaVel.Form1.res.GetString("txt55"), new System.EventHandler(InvertiereCallBack));
 
-			logicInputTyp = (LogicInputTyp)(i.GetValue("logicInputTyp", typeof(LogicInputTyp)));
+			logicInputTyp = (LogicInputTyp)(i.GetInt32("logicInputTyp"));
 			ImageIndex = SelectedImageIndex = GetIcon(Flag);
 		}
 
@@ -64,7 +64,7 @@ namespace ProgrammSpace
 		public override void GetObjectData(SerializationInfo si, StreamingContext c)
 		{
 			base.GetObjectData (si, c);
-			si.AddValue("logicInputTyp", logicInputTyp);
+			si.AddValue("logicInputTyp", (int)logicInputTyp);
 		}
 	}
 

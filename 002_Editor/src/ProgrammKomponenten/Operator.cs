@@ -578,7 +578,7 @@ namespace ProgrammSpace
 			stream.Position = 0;
 			xmlFormat.Serialize (stream, this);
 			stream.Position = 0;
-			IOperator item1 = (IOperator) xmlFormat.Deserialize(stream);
+			IOperator item1 = (IOperator) xmlFormat.Deserialize(new System.IO.MemoryStream(stream.ToArray())); // Mono schließt den gelesenen Strom
 			item1.Deserialisierung();
 			
 			for(int index = 0; index < Nodes.Count; index++)

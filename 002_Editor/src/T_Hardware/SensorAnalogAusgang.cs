@@ -53,7 +53,7 @@
               : base(i, context)
           {
               AusgangsbereichIndex = i.GetInt32("AusgBerI");
-              StandardsignalArt = (StandardSignalArt)i.GetValue("StdSignalArt", typeof(StandardSignalArt));
+              StandardsignalArt = (StandardSignalArt)i.GetInt32("StdSignalArt");
               SetToolTipText();
           }
           
@@ -64,7 +64,7 @@
           {
               base.GetObjectData(si, c);
               si.AddValue("AusgBerI", AusgangsbereichIndex);
-              si.AddValue("StdSignalArt", StandardsignalArt);
+              si.AddValue("StdSignalArt", (int)StandardsignalArt);
           }
           
           public new void SetOperandArt(Operand.Art art)

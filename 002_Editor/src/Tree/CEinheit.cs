@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.Serialization;
 
 namespace ProgrammSpace
 {
@@ -6,7 +7,7 @@ namespace ProgrammSpace
 	/// Klasse um messgrößen einzuheiten zu speichern
 	/// </summary>
 	[Serializable]
-	public class CEinheit
+	public class CEinheit : ISerializable
 	{
 		/// <summary>
 		/// array der SI einheiten
@@ -56,6 +57,17 @@ namespace ProgrammSpace
 		{
 			Einheit = initeinheit;
 			Vorsatz = vorsatz;
+		}
+
+		// Der Vorsatz wird als Zahl gespeichert: Monos SoapFormatter liest ein Leerzeichen als leeren Text zurück.
+		protected CEinheit (SerializationInfo info, StreamingContext context)
+			: this (info.GetString ("Einheit"), (char) info.GetInt32 ("Vorsatz"))
+		{
+		}
+		public void GetObjectData (SerializationInfo info, StreamingContext context)
+		{
+			info.AddValue ("Einheit", Einheit);
+			info.AddValue ("Vorsatz", (int) Vorsatz);
 		}
 
 		private static char[] Zeichen = {'p', 'n', 'µ', 'm', 'c', ' ', 'd', 'h', 'k', 'M', 'G', 'T'};

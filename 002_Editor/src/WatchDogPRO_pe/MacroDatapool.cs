@@ -192,9 +192,9 @@ namespace ProgrammSpace
         public HardwareOperand(System.Runtime.Serialization.SerializationInfo i, System.Runtime.Serialization.StreamingContext context)
         {
 
-            modul = (HardwareSpace.IModul)i.GetValue("modul",typeof(HardwareSpace.IModul));
+            modul = (HardwareSpace.IModul)i.GetValue("modul",typeof(object)); // Mono: ein nachgereichter Verweis passt nicht zum Typ einer Schnittstelle
             isForced = i.GetBoolean("Forced");           
-            art=(Operand.Art)i.GetValue("art",typeof(Operand.Art));
+            art=(Operand.Art)i.GetInt32("art");
             IsHardwareOperand = i.GetBoolean("isHOp");
             DefaultName = i.GetString("DefName");
             sName = i.GetString("sName");
@@ -305,7 +305,7 @@ namespace ProgrammSpace
 
 			try
 			{
-				this._macro = (IProgrammTeil)i.GetValue("macro", typeof(IProgrammTeil));
+				this._macro = (IProgrammTeil)i.GetValue("macro", typeof(object));
 			}
 			catch
 			{

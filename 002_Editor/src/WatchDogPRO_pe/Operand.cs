@@ -82,7 +82,7 @@ namespace ProgrammSpace
 		public Operand(SerializationInfo i, StreamingContext context)
 		{
 			isForced = i.GetBoolean("Forced");
-			art = (Art)i.GetValue("art", typeof(Art));
+			art = (Art)i.GetInt32("art");
 			IsHardwareOperand = i.GetBoolean("isHOp");
 			DefaultName = i.GetString("DefName");
 			sName = i.GetString("sName");
@@ -94,7 +94,7 @@ namespace ProgrammSpace
 		public virtual void GetObjectData(SerializationInfo si, StreamingContext c)
 		{
 			si.AddValue("Forced", isForced);
-			si.AddValue("art", art);
+			si.AddValue("art", (int)art); // Monos SoapFormatter liest eine Aufzählung in ISerializable nicht zurück
 			si.AddValue("isHOp", IsHardwareOperand);
 			si.AddValue("DefName", DefaultName);
 			si.AddValue("sName", sName);

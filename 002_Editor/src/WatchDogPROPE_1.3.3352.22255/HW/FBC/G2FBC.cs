@@ -56,7 +56,7 @@ namespace HardwareSpace
         public G2FBC(SerializationInfo i, StreamingContext context)
             : base(i,context)
         {
-            feldbus = (FeldbusTyp)i.GetValue("Feldbus", typeof(FeldbusTyp));
+            feldbus = (FeldbusTyp)i.GetInt32("Feldbus");
         }
 
 
@@ -73,7 +73,7 @@ namespace HardwareSpace
         public override void GetObjectData(SerializationInfo si, StreamingContext c)
         {
             base.GetObjectData(si, c);
-            si.AddValue("Feldbus", feldbus);
+            si.AddValue("Feldbus", (int)feldbus);
         }
 
         public override void Deserialisierung()

@@ -369,7 +369,7 @@ namespace HardwareSpace
         {
             EingangsbereichIndex = i.GetInt32("EingBerI");
             StandardsignalArt = (StandardSignalArt)i.GetValue("StdSignalArt", 
-																typeof(StandardSignalArt));
+																typeof(int));
             SetToolTipText();
         }
 
@@ -377,7 +377,7 @@ namespace HardwareSpace
         {
             base.GetObjectData(si, c);
             si.AddValue("EingBerI", EingangsbereichIndex);
-            si.AddValue("StdSignalArt", StandardsignalArt);
+            si.AddValue("StdSignalArt", (int)StandardsignalArt);
         }
 
         protected override void ScaleCallBack(Object sender, EventArgs e)
@@ -525,7 +525,7 @@ namespace HardwareSpace
 
             IsDigital = i.GetBoolean("digital");
             eingangKonfiguration = (LatchedDigitalEingang.EingangsKonfigurationen)i.GetValue("EKonf", 
-																		typeof(LatchedDigitalEingang.EingangsKonfigurationen));
+																		typeof(int));
             StandardsignalArt = StandardSignalArt.Spannung;
         }
 
@@ -533,7 +533,7 @@ namespace HardwareSpace
         {
             base.GetObjectData(si, c);
             si.AddValue("digital", IsDigital);
-            si.AddValue("EKonf", eingangKonfiguration);
+            si.AddValue("EKonf", (int)eingangKonfiguration);
         }
 
         public override void SetRange(CWertebereich Wertebereich)
