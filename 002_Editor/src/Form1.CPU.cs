@@ -1,13 +1,170 @@
 using System;
 using System.Windows.Forms;
+using EvtaVel.CpuComm;
+using EvtaVel.Dialoge;
+using HardwareSpace;
+using ProgrammSpace;
 
 namespace EvtaVel
 {
 	// Hauptfenster: Kommunikation mit der CPU
 	public partial class Form1
 	{
+		private ToolStripComboBox comboBoxVerbindung;
+		private ToolStripTextBox textBoxPort;
+		private ToolStripStatusLabel statusLabelCPU;
+
 		private void InitializeCPU()
 		{
+			komm = new CPUKommunikation();
+			comboBoxVerbindung = new ToolStripComboBox();
+			comboBoxVerbindung.DropDownStyle = ComboBoxStyle.DropDownList;
+			comboBoxVerbindung.Items.AddRange(new object[] { CPUKommunikation.KommunikationsArten.COM, CPUKommunikation.KommunikationsArten.TCPIP });
+			comboBoxVerbindung.SelectedItem = optionen.Verbindung;
+			comboBoxVerbindung.SelectedIndexChanged += delegate { optionen.Verbindung = (CPUKommunikation.KommunikationsArten)comboBoxVerbindung.SelectedItem; };
+			textBoxPort = new ToolStripTextBox();
+			textBoxPort.Text = optionen.Port;
+			textBoxPort.ToolTipText = "Schnittstelle bzw. Rechnername der CPU (Eingabetaste: Port wechseln)";
+			textBoxPort.TextChanged += delegate { optionen.Port = textBoxPort.Text; };
+			textBoxPort.KeyDown += textBoxPort_KeyDown;
+			menuCPU.DropDownItems.AddRange(new ToolStripItem[] {
+				comboBoxVerbindung,
+				textBoxPort,
+				new ToolStripMenuItem("&Verbinden", null, menuVerbinden_Click),
+				new ToolStripMenuItem("&Trennen", null, menuTrennen_Click),
+				new ToolStripSeparator(),
+				new ToolStripMenuItem("Projekt in die CPU &laden", null, menuProjektSenden_Click),
+				new ToolStripMenuItem("Projekt aus der CPU l&esen", null, menuProjektLesen_Click),
+				new ToolStripMenuItem("&Hardware einlesen", null, menuHardwareEinlesen_Click),
+				new ToolStripSeparator(),
+				new ToolStripMenuItem("&Run", null, delegate { komm.RunCPU(); CPUStatusAnzeigen(); }),
+				new ToolStripMenuItem("&Stop", null, delegate { komm.StopCPU(); CPUStatusAnzeigen(); }),
+				new ToolStripMenuItem("Rese&t", null, delegate { komm.ResetCPU(); CPUStatusAnzeigen(); }),
+				new ToolStripMenuItem("&PIN-Code ändern...", null, menuPIN_Click),
+				new ToolStripSeparator(),
+				new ToolStripMenuItem("CPU-&Werte...", null, menuCPUWerte_Click),
+				new ToolStripMenuItem("Test-&Array...", null, delegate { if (komm.IsOnline()) new TestDialog(komm).ShowDialog(this); }) });
+			statusLabelCPU = new ToolStripStatusLabel(res.GetString("txt128"));
+			statusStrip1.Items.Add(statusLabelCPU);
+			FormClosed += delegate { komm.Close(); };
+		}
+
+		/// <summary>
+		/// Zeigt den Zustand der CPU (und ihre Fehler) in der Statuszeile; fehlt der PIN-Code, wird er erfragt.
+		/// </summary>
+		private void CPUStatusAnzeigen()
+		{
+			Cursor = Cursors.Default;
+			if (!komm.online)
+				statusLabelCPU.Text = res.GetString("txt128");
+			else
+				statusLabelCPU.Text = komm.Status.Aktualisiere(komm).ToString() + komm.Status.ErrorsToString().TrimEnd().Replace("\n", ", ");
+		}
+
+		private void menuVerbinden_Click(object sender, EventArgs e)
+		{
+			string fehler = "";
+			komm.Close();
+			try
+			{
+				komm = new CPUKommunikation(optionen.Verbindung, optionen.Port);
+			}
+			catch (Exception ex)
+			{
+				komm = new CPUKommunikation();
+				fehler = "\n" + ex.Message;
+			}
+			if (!komm.online)
+				MessageBox.Show(this, res.GetString("txt10") + " (" + optionen.Port + ")" + fehler, res.GetString("Error"), MessageBoxButtons.OK, MessageBoxIcon.Error);
+			CPUStatusAnzeigen();
+		}
+
+		private void menuTrennen_Click(object sender, EventArgs e)
+		{
+			komm.Close();
+			komm = new CPUKommunikation();
+			CPUStatusAnzeigen();
+		}
+
+		private void textBoxPort_KeyDown(object sender, KeyEventArgs e)
+		{
+			if (e.KeyCode == Keys.Enter && komm.online)
+			{
+				komm.ChangePort(optionen.Port);
+				CPUStatusAnzeigen();
+			}
+		}
+
+		private void menuProjektSenden_Click(object sender, EventArgs e)
+		{
+			ushort[] pa, konfig, programm, dlTexte;
+			uint[] konstanten;
+			if (!komm.IsOnline()) return;
+			if (!projekt.Kompilieren(out pa, out konfig, out programm, out konstanten, out dlTexte))
+			{
+				MessageBox.Show(this, projekt.MakeErrors.Find(f => f.fError).Fehlertext, res.GetString("Error"), MessageBoxButtons.OK, MessageBoxIcon.Error);
+				return;
+			}
+			Cursor = Cursors.WaitCursor;
+			if (komm.SetProjekt(projekt.GetBenötigteModule(), konfig, programm, konstanten, dlTexte)) komm.CheckRun();
+			CPUStatusAnzeigen();
+		}
+
+		/// <summary>
+		/// Liest das Projekt aus der CPU und baut daraus ein neues: Titel aus den Datenloggertexten, Module aus der
+		/// Modulliste mit ihrer Konfiguration, Operatoren aus den Programmworten (bis zum Endewort 0).
+		/// </summary>
+		private void menuProjektLesen_Click(object sender, EventArgs e)
+		{
+			ushort[] benModule, konfig, programm, dlTexte;
+			uint[] konstanten;
+			if (projekt != null && !projekt.CheckSaved()) return;
+			Cursor = Cursors.WaitCursor;
+			if (!komm.GetProjektArrays(out benModule, out konfig, out programm, out konstanten, out dlTexte))
+			{
+				CPUStatusAnzeigen();
+				return;
+			}
+			CProjekt neu = new CProjekt(dlTexte);
+			int konfigIndex = 0;
+			for (int i = 0; i < benModule.Length && benModule[i] != 0; i += 2)
+				neu.AddModul(ModulList.GetModul(benModule[i], benModule[i + 1], konfig, ref konfigIndex, dlTexte));
+			IProgrammTeil hauptprogramm = (IProgrammTeil)neu.GetIProgrammTeilList()[0];
+			for (int i = 0; i < programm.Length && programm[i] != 0; )
+			{
+				IOperator op = OperatorList.GetOperator(programm[i] & 0x3F, programm, i, dlTexte, konstanten);
+				neu.AddOperator(op, hauptprogramm, null);
+				((Operator)op).OperandItemsFromArrays(neu, programm, konstanten, i);
+				i += op.GetProgrammLength();
+			}
+			neu.SetLabels();
+			ProjektAnzeigen(neu);
+			CPUStatusAnzeigen();
+		}
+
+		private void menuHardwareEinlesen_Click(object sender, EventArgs e)
+		{
+			ushort[] liste = komm.GetHardware();
+			if (liste != null)
+			{
+				if (projekt == null) ProjektAnzeigen(new CProjekt(liste, true));
+				else projekt.AktualisiereHardwareList(liste);
+			}
+			CPUStatusAnzeigen();
+		}
+
+		private void menuPIN_Click(object sender, EventArgs e)
+		{
+			if (!komm.IsOnline()) return;
+			PINDialog dialog = new PINDialog("Neuer PIN-Code der CPU:");
+			if (dialog.ShowDialog(this) == DialogResult.OK && dialog.PINCode != -1)
+				komm.SetCPUPINCode((ushort)dialog.PINCode);
+		}
+
+		private void menuCPUWerte_Click(object sender, EventArgs e)
+		{
+			if (komm.IsOnline() && CPUWerte.InstanceCounter == 0)
+				new CPUWerte(komm, this).Show(this);
 		}
 	}
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.IO;
 using System.Resources;
 using System.Windows.Forms;
 using ProgrammSpace;
@@ -40,6 +41,8 @@ namespace EvtaVel
 		public ushort ProgrammIndex = 0;
 
 		public SaveFileDialog saveFileDialog1;
+		public OpenFileDialog openFileDialog1;
+		public ImageList imageList1;
 		public DockPanel dockPanel1;
 		public ToolStripComboBox comboBoxItem_Modus;
 		private MenuStrip menuStrip1;
@@ -89,21 +92,57 @@ namespace EvtaVel
 		/// </summary>
 		public void ProjektAnzeigen(IProjekt neu)
 		{
+			foreach (ProgrammViewContent inhalt in programmAnsichten)
+			{
+				if (neu == projekt)
+					inhalt.Controls.Clear();
+				inhalt.Dispose();
+			}
+			programmAnsichten.Clear();
 			projekt = neu;
+			projekt.Initialisiere(ref forcenView);
+			hardwareAnsicht.SetView(projekt.GetHardwareView());
+			foreach (IProgrammTeil ipt in projekt.GetIProgrammTeilList())
+				AnsichtZeigen(ipt);
+			programmAnsichten[0].Show(dockPanel1);
+			projekt.RegisterViewsForStatusEvents(new OnStatusBarMessageEventHandler(StatusBarMessage));
+			projekt.ProjektGeändert += new ProjektGeändertEventHandler(Projekt_Geändert);
+			operatorenAnsicht.MacrosAnzeigen(projekt.GetMacroBibliothek());
+			warningsAnsicht.FromList(projekt.MakeErrors);
+			TitelAnzeigen(false);
 		}
 
+		/// <summary>
+		/// Kompiliert das Projekt und listet Fehler und Warnungen; true, wenn es fehlerfrei ist
+		/// </summary>
 		public bool SyntaxCheck()
 		{
-			return projekt != null && projekt.Kompilieren();
+			bool ok = projekt.Kompilieren();
+			warningsAnsicht.FromList(projekt.MakeErrors);
+			StatusBarMessage(this, "Syntaxcheck: " + projekt.MakeErrors.Errors + " Fehler, " + (projekt.MakeErrors.Count - projekt.MakeErrors.Errors) + " Warnungen");
+			if (projekt.MakeErrors.Count > 0)
+				warningsAnsicht.Show(dockPanel1);
+			return ok;
 		}
 
+		/// <summary>
+		/// lädt die Hilfedatei des Operators in das Hilfefenster
+		/// </summary>
 		public void KontextHilfeAnzeigen(IOperator item)
 		{
+			string datei = Path.Combine(Path.Combine(Path.GetDirectoryName(typeof(Form1).Assembly.Location), "Hilfe"), OperatorList.GetHilfeFileName(item.GetID()));
+			hilfeFenster.Text = "Hilfe: " + item.Name;
+			if (File.Exists(datei))
+				hilfeText.LoadFile(datei);
+			else
+				hilfeText.Text = item.Name;
 		}
 
 		public void DeleteMacroInput(MacroAufruf op, int index, string name)
 		{
 			projekt.DeleteMacroInput(op, index, name);
+			foreach (ProgrammView view in projekt.GetIProgrammTeilList())
+				view.ControlsAktualisieren();
 		}
 
 		private void StatusBarMessage(object sender, string text)
@@ -127,6 +166,8 @@ namespace EvtaVel
 			this.statusLabel = new System.Windows.Forms.ToolStripStatusLabel();
 			this.dockPanel1 = new WeifenLuo.WinFormsUI.Docking.DockPanel();
 			this.saveFileDialog1 = new System.Windows.Forms.SaveFileDialog();
+			this.openFileDialog1 = new System.Windows.Forms.OpenFileDialog();
+			this.imageList1 = new System.Windows.Forms.ImageList();
 			this.toolStrip1.SuspendLayout();
 			this.statusStrip1.SuspendLayout();
 			this.SuspendLayout();
@@ -179,9 +220,18 @@ namespace EvtaVel
 			// 
 			this.saveFileDialog1.Filter = "WatchDog PRO (*.wdp)|*.wdp";
 			// 
+			// openFileDialog1
+			// 
+			this.openFileDialog1.Filter = "WatchDog PRO (*.wdp)|*.wdp";
+			// 
+			// imageList1
+			// 
+			this.imageList1.ColorDepth = System.Windows.Forms.ColorDepth.Depth32Bit;
+			this.imageList1.ImageSize = new System.Drawing.Size(16, 16);
+			// 
 			// Form1
 			// 
-			this.ClientSize = new System.Drawing.Size(1024, 700);
+			this.ClientSize = new System.Drawing.Size(1200, 760);
 			this.Controls.Add(this.dockPanel1);
 			this.Controls.Add(this.statusStrip1);
 			this.Controls.Add(this.toolStrip1);

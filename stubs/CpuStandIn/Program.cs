@@ -11,13 +11,14 @@ using EvtaVel.CpuComm;
 static class CpuStandIn
 {
 	// Array codes (CPUKommunikation.FeldTyp)
-	const int PINCode = 1, CPUBefehl = 2, DatumZeit = 3, Merker = 6, PA = 7, FehlerInfo = 9, PAModule = 15, Status = 17;
+	const int PINCode = 1, CPUBefehl = 2, DatumZeit = 3, Merker = 6, PA = 7, FehlerInfo = 9, PAModule = 15, Status = 17, SerienNr = 23;
 	const int MAX_DATA_WORDS = 24;
 
 	static Dictionary<int, ushort[]> felder = new Dictionary<int, ushort[]>();
 	static List<ushort> modulListe = new List<ushort>();
 	static int pin = -1;
 	static DateTime scanEnde = DateTime.MaxValue;
+	static int fehler = -1;
 
 	static void Main(string[] args)
 	{
@@ -29,6 +30,7 @@ static class CpuStandIn
 			{
 				case "--cpu": cpuVersion = Zahl(args[++i]); break;
 				case "--pin": pin = Zahl(args[++i]); break;
+				case "--fehler": fehler = int.Parse(args[++i]); break;
 				case "--module":
 					foreach (string m in args[++i].Split(','))
 					{
@@ -47,6 +49,25 @@ static class CpuStandIn
 		Feld(PA, 16)[1] = cpuVersion;
 		Feld(PA, 16)[4] = 0x0200;	// Firmware-Hauptversion 2
 		Feld(FehlerInfo, 6);
+		if (fehler >= 0)
+		{
+			// Fehlernummer = Bit im 64-Bit-Status; ab Bit 48 kritisch (S0.4)
+			Feld(Status, 4)[fehler / 16] |= (ushort)(1 << fehler % 16);
+			if (fehler >= 48) Feld(Status, 4)[0] |= 0x10;
+			Feld(FehlerInfo, 6)[0] = (ushort)fehler;
+		}
+		// Messwerte der CPU als StdFloat (Mantisse << 16 | Exponent << 8): Temperatur 25,0 °C, Ströme 0,12 A,
+		// Vcc 24,0 V, Vbat 3,0 V (Wertindex 8..12 ab PA-Wort 16); Zykluszeiten 1,5 / 3,2 / 1,8 ms
+		ushort[] pa = Feld(PA, 52);
+		ushort[] werte = { 250, 12, 12, 240, 30 };
+		for (int i = 0; i < werte.Length; i++)
+		{
+			pa[16 + 2 * i] = (ushort)(werte[i] == 12 ? 0xFE00 : 0xFF00);
+			pa[17 + 2 * i] = werte[i];
+		}
+		pa[40] = 15; pa[41] = 32; pa[42] = 18;
+		Feld(SerienNr, 4)[0] = 0x2D2;	// Seriennummer 1234567890 = 0x499602D2
+		Feld(SerienNr, 4)[1] = 0x4996;
 
 		TcpListener server = new TcpListener(IPAddress.Loopback, port);
 		server.Start();

@@ -142,7 +142,7 @@ namespace EvtaVel
 					{
 						bool ein = Bit(e + 3), alt = z[pos] != 0, q = z[pos + 1] != 0;
 						decimal rest = Bit(e + 6) ? z[pos + 2] : Math.Max(0, z[pos + 2] - ms);
-						if (id == 22 && ein || id == 23 && (!ein || !alt) || id == 24 && ein && !alt || id == 25 && !ein && alt)
+						if (id == 22 && (ein || alt) || id == 23 && (!ein || !alt) || id == 24 && ein && !alt || id == 25 && !ein && alt)
 							rest = Ms(e);
 						if (id == 26 && rest == 0)
 							rest = (q = !q) ? Ms(e + 3) : Ms(e);

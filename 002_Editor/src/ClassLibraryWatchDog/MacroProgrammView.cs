@@ -26,6 +26,10 @@ namespace ProgrammSpace
       {
         return _ID;
       }
+      set
+      {
+        _ID = value;
+      }
     }
     public MacroAufruf macroAufruf
     {
@@ -103,7 +107,7 @@ namespace ProgrammSpace
         && item.DataType != TreeItem.TTreeItemDataTypes.NoData 
         && item.DataType != TreeItem.TTreeItemDataTypes.DLSink)
       {
-        MacroAufruf ma = this._macroAufruf;
+        MacroAufruf ma = this.macroAufruf;
         int[] MacroInputs = ma.GetMacroInputNummern();
         this.menuItemMParam.MenuItems.Clear();
         foreach (int iNr in MacroInputs)

@@ -25,10 +25,12 @@ namespace EvtaVel
 		}
 		public void SetView(HardwareView hardwareView)
 		{
-			foreach (Control c in this.Controls)
+			while (Controls.Count > 0)
 			{
+				Control c = Controls[0];
 				Controls.Remove(c);
-				c.Dispose();
+				if (c != hardwareView)
+					c.Dispose();
 			}
 			hardwareView.ImageIndex=-1;
 			hardwareView.SelectedImageIndex=-1;
@@ -52,14 +54,13 @@ namespace EvtaVel
 		/// </summary>
 		private void InitializeComponent()
 		{
-			System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(HardwareViewContent));
 			this.SuspendLayout();
 			// 
 			// HardwareViewContent
 			// 
 			this.AccessibleDescription = null;
 			this.AccessibleName = null;
-			resources.ApplyResources(this, "$this");
+			this.Text = "Hardware";
 			this.BackgroundImage = null;
 			this.CloseButton=false;
 			this.ControlBox=false;

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Windows.Forms;
 using ProgrammSpace;
 using WeifenLuo.WinFormsUI.Docking;
@@ -5,15 +6,16 @@ using WeifenLuo.WinFormsUI.Docking;
 namespace EvtaVel
 {
 	/// <summary>
-	/// die Operatorpalette: Ziehen eines Eintrags legt einen neuen Operator in ein Programm
+	/// die Operatorpalette: Ziehen eines Eintrags legt einen neuen Operator (oder einen Macroaufruf) in ein Programm
 	/// </summary>
 	public class OperatorenViewContent : DockContent
 	{
 		private static ListViewItem lastSelectedItem;
 		private ListView liste = new ListView();
 
-		public OperatorenViewContent()
+		public OperatorenViewContent(ImageList bilder)
 		{
+			liste.SmallImageList = bilder;
 			foreach (int id in OperatorList.DefinirteOperatoren)
 				liste.Items.Add(new OperatorListItem(OperatorList.GetOperator(id)));
 			liste.Dock = DockStyle.Fill;
@@ -25,6 +27,18 @@ namespace EvtaVel
 			Text = "Operatoren";
 			HideOnClose = true;
 			ShowHint = DockState.DockRight;
+		}
+
+		/// <summary>
+		/// ersetzt die Macroeinträge durch die der Macrobibliothek
+		/// </summary>
+		public void MacrosAnzeigen(List<MacroAufruf> bibliothek)
+		{
+			for (int i = liste.Items.Count - 1; i >= 0; i--)
+				if (((OperatorListItem)liste.Items[i]).IsMacro)
+					liste.Items.RemoveAt(i);
+			foreach (MacroAufruf macro in bibliothek)
+				liste.Items.Add(new OperatorListItem(macro));
 		}
 
 		private void liste_ItemDrag(object sender, ItemDragEventArgs e)

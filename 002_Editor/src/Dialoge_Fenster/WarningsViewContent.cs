@@ -16,9 +16,9 @@ namespace EvtaVel
 			liste.Dock = DockStyle.Fill;
 			liste.View = View.Details;
 			liste.FullRowSelect = true;
-			liste.Columns.Add("", 70);
-			liste.Columns.Add("", 800);
-			liste.DoubleClick += new EventHandler(liste_DoubleClick);
+			liste.Columns.Add("Art", 70);
+			liste.Columns.Add("Meldung", 800);
+			liste.SelectedIndexChanged += new EventHandler(liste_SelectedIndexChanged);
 			Controls.Add(liste);
 			Text = Form1.res.GetString("Error");
 			HideOnClose = true;
@@ -36,8 +36,10 @@ namespace EvtaVel
 			}
 		}
 
-		private void liste_DoubleClick(object sender, EventArgs e)
+		private void liste_SelectedIndexChanged(object sender, EventArgs e)
 		{
+			if (liste.SelectedItems.Count == 0)
+				return;
 			CMakeError fehler = (CMakeError)liste.SelectedItems[0].Tag;
 			if (fehler.Container is IMakeError_Behandlung)
 				(fehler.Container as IMakeError_Behandlung).MakeErrorBehandlung(this, fehler);

@@ -49,7 +49,7 @@ namespace ZenlaDor.DruckAufträge
 		{
 			get
 			{
-				return true;
+				return projekt.Eigenschaften.Dokumentation.Alles || projekt.Eigenschaften.Dokumentation.Übersicht;
 			}
 		}
 		public override bool AutoMehrseitig
@@ -88,11 +88,11 @@ namespace ZenlaDor.DruckAufträge
 			liste = new Drucker();
             liste.Liste.Add(new Grundformen.Überschrift(name));
             liste.Liste.Add(new Grundformen.Zeile("", ""));
-            if (Form1.form.projekt.GetModulCount() > 0)
+            if (projekt.GetModulCount() > 0)
             {
-                liste.Liste.Add(new Grundformen.TreeLight((CPU)Form1.form.projekt.GetCPU()));
+                liste.Liste.Add(new Grundformen.TreeLight((CPU)projekt.GetCPU()));
             }
-            liste.Liste.Add(new Grundformen.Zeile(Form1.res.GetString("DruckauftragUebersichthardwareAnzahlmodule"), Form1.form.projekt.GetModulCount().ToString()));
+            liste.Liste.Add(new Grundformen.Zeile(Form1.res.GetString("DruckauftragUebersichthardwareAnzahlmodule"), projekt.GetModulCount().ToString()));
 			AktEintrag = StartEintrag; // erster Eintrag
 		}
 

@@ -34,7 +34,7 @@ namespace ZenlaDor.DruckAufträge
 		{
 			get
 			{
-				return true;
+				return projekt.Eigenschaften.Dokumentation.Alles || projekt.Eigenschaften.Dokumentation.Übersicht;
 			}
 		}
 		public override bool AutoMehrseitig

@@ -64,7 +64,11 @@ namespace ZenlaDor.DruckAufträge.Grundformen
 			if(Nächster!=null)
 			{
 				Rectangle temp=args.Free;
-				if(Nächster.DruckeAuftrag(args))
+				bool oldVor=args.Vorbehandlung;
+				args.Vorbehandlung=true;
+				bool voll=Nächster.DruckeAuftrag(args);
+				args.Vorbehandlung=oldVor;
+				if(voll)
 				{
 					return true;
 				}

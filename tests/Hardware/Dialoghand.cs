@@ -1,0 +1,73 @@
+using System;
+using System.Collections.Generic;
+using System.Windows.Forms;
+
+namespace WatchDogPRO.Tests.Hardware
+{
+	/// <summary>
+	/// Bedient in Tests die modalen Dialoge der Reihe nach: füllt sie aus und drückt OK
+	/// (ohne Schritt: Abbrechen); merkt sich ihre Titel.
+	/// </summary>
+	public static class Dialoghand
+	{
+		public static readonly List<string> Gezeigt = new List<string>();
+		static readonly Queue<Action<Form>> schritte = new Queue<Action<Form>>();
+		static Timer timer;
+
+		public static void Bediene(params Action<Form>[] folge)
+		{
+			Gezeigt.Clear();
+			schritte.Clear();
+			foreach (Action<Form> s in folge) schritte.Enqueue(s);
+			if (timer != null) return;
+			timer = new Timer { Interval = 50 };
+			timer.Tick += delegate
+			{
+				foreach (Form f in new List<Form>(EnumerateOpen()))
+					if (f.Modal && f.Visible)
+					{
+						Gezeigt.Add(f.Text);
+						if (schritte.Count == 0) { f.DialogResult = DialogResult.Cancel; continue; }
+						schritte.Dequeue()(f);
+						if (f.Visible) f.DialogResult = DialogResult.Cancel;
+					}
+			};
+			timer.Start();
+		}
+
+		static IEnumerable<Form> EnumerateOpen()
+		{
+			foreach (Form f in Application.OpenForms) yield return f;
+		}
+
+		/// <summary>setzt das Steuerelement name (Text, Wert oder Auswahl)</summary>
+		public static Action<Form> OK(params object[] nameWert)
+		{
+			return f =>
+			{
+				for (int i = 0; i < nameWert.Length; i += 2)
+					Setze(f, (string)nameWert[i], nameWert[i + 1]);
+				Knopf(f, "OK").PerformClick();
+			};
+		}
+
+		/// <summary>das Steuerelement mit diesem Namen oder hinter der Beschriftung mit diesem Text</summary>
+		static void Setze(Form f, string name, object wert)
+		{
+			Control[] gefunden = f.Controls.Find(name, true);
+			Control c = gefunden.Length > 0 ? gefunden[0] : null;
+			for (int i = 0; c == null; i++)
+				if (f.Controls[i] is Label && f.Controls[i].Text == name) c = f.Controls[i + 1];
+			if (c is NumericUpDown) ((NumericUpDown)c).Value = Convert.ToDecimal(wert);
+			else if (c is ListControl) ((ListControl)c).SelectedIndex = (int)wert;
+			else c.Text = (string)wert;
+		}
+
+		public static Button Knopf(Form f, string text)
+		{
+			foreach (Control c in f.Controls)
+				if (c is Button && (c.Text == text || c.Name == text)) return (Button)c;
+			throw new ArgumentException(text);
+		}
+	}
+}
