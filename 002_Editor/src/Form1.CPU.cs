@@ -10,26 +10,12 @@ namespace EvtaVel
 	// Hauptfenster: Kommunikation mit der CPU
 	public partial class Form1
 	{
-		private ToolStripComboBox comboBoxVerbindung;
-		private ToolStripTextBox textBoxPort;
 		private ToolStripStatusLabel statusLabelCPU;
 
 		private void InitializeCPU()
 		{
 			komm = new CPUKommunikation();
-			comboBoxVerbindung = new ToolStripComboBox();
-			comboBoxVerbindung.DropDownStyle = ComboBoxStyle.DropDownList;
-			comboBoxVerbindung.Items.AddRange(new object[] { CPUKommunikation.KommunikationsArten.COM, CPUKommunikation.KommunikationsArten.TCPIP });
-			comboBoxVerbindung.SelectedItem = optionen.Verbindung;
-			comboBoxVerbindung.SelectedIndexChanged += delegate { optionen.Verbindung = (CPUKommunikation.KommunikationsArten)comboBoxVerbindung.SelectedItem; };
-			textBoxPort = new ToolStripTextBox();
-			textBoxPort.Text = optionen.Port;
-			textBoxPort.ToolTipText = "Schnittstelle bzw. Rechnername der CPU (Eingabetaste: Port wechseln)";
-			textBoxPort.TextChanged += delegate { optionen.Port = textBoxPort.Text; };
-			textBoxPort.KeyDown += textBoxPort_KeyDown;
 			menuCPU.DropDownItems.AddRange(new ToolStripItem[] {
-				comboBoxVerbindung,
-				textBoxPort,
 				new ToolStripMenuItem("&Verbinden", null, menuVerbinden_Click),
 				new ToolStripMenuItem("&Trennen", null, menuTrennen_Click),
 				new ToolStripSeparator(),
@@ -61,18 +47,27 @@ namespace EvtaVel
 				statusLabelCPU.Text = komm.Status.Aktualisiere(komm).ToString() + komm.Status.ErrorsToString().TrimEnd().Replace("\n", ", ");
 		}
 
+		/// <summary>
+		/// Verbindet mit der CPU an der Schnittstelle aus den Optionen; besteht schon eine Verbindung derselben Art,
+		/// wechselt sie nur die Schnittstelle.
+		/// </summary>
 		private void menuVerbinden_Click(object sender, EventArgs e)
 		{
 			string fehler = "";
-			komm.Close();
-			try
+			if (komm.online && komm.kommunikationsKanal == optionen.Verbindung)
+				komm.ChangePort(optionen.Port);
+			else
 			{
-				komm = new CPUKommunikation(optionen.Verbindung, optionen.Port);
-			}
-			catch (Exception ex)
-			{
-				komm = new CPUKommunikation();
-				fehler = "\n" + ex.Message;
+				komm.Close();
+				try
+				{
+					komm = new CPUKommunikation(optionen.Verbindung, optionen.Port);
+				}
+				catch (Exception ex)
+				{
+					komm = new CPUKommunikation();
+					fehler = "\n" + ex.Message;
+				}
 			}
 			if (!komm.online)
 				MessageBox.Show(this, res.GetString("txt10") + " (" + optionen.Port + ")" + fehler, res.GetString("Error"), MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -86,15 +81,6 @@ namespace EvtaVel
 			CPUStatusAnzeigen();
 		}
 
-		private void textBoxPort_KeyDown(object sender, KeyEventArgs e)
-		{
-			if (e.KeyCode == Keys.Enter && komm.online)
-			{
-				komm.ChangePort(optionen.Port);
-				CPUStatusAnzeigen();
-			}
-		}
-
 		private void menuProjektSenden_Click(object sender, EventArgs e)
 		{
 			ushort[] pa, konfig, programm, dlTexte;
@@ -102,7 +88,7 @@ namespace EvtaVel
 			if (!komm.IsOnline()) return;
 			if (!projekt.Kompilieren(out pa, out konfig, out programm, out konstanten, out dlTexte))
 			{
-				MessageBox.Show(this, projekt.MakeErrors.Find(f => f.fError).Fehlertext, res.GetString("Error"), MessageBoxButtons.OK, MessageBoxIcon.Error);
+				SyntaxCheck();
 				return;
 			}
 			Cursor = Cursors.WaitCursor;
@@ -118,7 +104,7 @@ namespace EvtaVel
 		{
 			ushort[] benModule, konfig, programm, dlTexte;
 			uint[] konstanten;
-			if (projekt != null && !projekt.CheckSaved()) return;
+			if (!projekt.CheckSaved()) return;
 			Cursor = Cursors.WaitCursor;
 			if (!komm.GetProjektArrays(out benModule, out konfig, out programm, out konstanten, out dlTexte))
 			{
@@ -145,11 +131,7 @@ namespace EvtaVel
 		private void menuHardwareEinlesen_Click(object sender, EventArgs e)
 		{
 			ushort[] liste = komm.GetHardware();
-			if (liste != null)
-			{
-				if (projekt == null) ProjektAnzeigen(new CProjekt(liste, true));
-				else projekt.AktualisiereHardwareList(liste);
-			}
+			if (liste != null) projekt.AktualisiereHardwareList(liste);
 			CPUStatusAnzeigen();
 		}
 

@@ -25,24 +25,35 @@ namespace EvtaVel
 
 		private void InitializeProgramm()
 		{
-			for (int i = 0; i < 100; i++)
+			// Platzhalterbilder: Name des Operators (grün) oder seines Parameters (blau), der das Bild als erster benutzt
+			string[] namen = new string[100];
+			bool[] operatoren = new bool[100];
+			foreach (int id in OperatorList.DefinirteOperatoren)
 			{
-				Bitmap bild = new Bitmap(16, 16);
-				using (Graphics g = Graphics.FromImage(bild))
-				using (Font schrift = new Font(FontFamily.GenericSansSerif, 6f))
-				{
-					g.FillRectangle(new SolidBrush(Color.FromArgb(60 + i * 37 % 160, 60 + i * 71 % 160, 60 + i * 53 % 160)), 1, 1, 14, 14);
-					g.DrawString(i.ToString(), schrift, Brushes.White, -1, 3);
-				}
-				imageList1.Images.Add(bild);
+				TreeItem op = (TreeItem)OperatorList.GetOperator(id);
+				foreach (TreeItem item in op.Nodes)
+					namen[item.ImageIndex] = namen[item.ImageIndex] ?? item.Name.TrimEnd(':');
+				namen[op.ImageIndex] = op.Name;
+				operatoren[op.ImageIndex] = true;
 			}
+			using (Font schrift = new Font(FontFamily.GenericSansSerif, 7f))
+				for (int i = 0; i < namen.Length; i++)
+				{
+					Bitmap bild = new Bitmap(imageList1.ImageSize.Width, 16);
+					using (Graphics g = Graphics.FromImage(bild))
+					{
+						g.FillRectangle(operatoren[i] ? Brushes.SeaGreen : namen[i] == null ? Brushes.Gray : Brushes.SteelBlue, 0, 1, bild.Width - 2, 14);
+						g.DrawString(namen[i] ?? i.ToString(), schrift, Brushes.White, 1, 2);
+					}
+					imageList1.Images.Add(bild);
+				}
 			hardwareAnsicht = new HardwareViewContent();
 			moduleAnsicht = new ModuleViewContent();
 			operatorenAnsicht = new OperatorenViewContent(imageList1);
 			warningsAnsicht = new WarningsViewContent();
 			forcenView = new ForcenViewContent();
-			hardwareAnsicht.Show(dockPanel1);
 			moduleAnsicht.Show(dockPanel1);
+			hardwareAnsicht.Show(dockPanel1);
 			operatorenAnsicht.Show(dockPanel1);
 			warningsAnsicht.Show(dockPanel1);
 			hilfeText = new RichTextBox { Dock = DockStyle.Fill, ReadOnly = true };

@@ -227,7 +227,7 @@ namespace EvtaVel
 			// imageList1
 			// 
 			this.imageList1.ColorDepth = System.Windows.Forms.ColorDepth.Depth32Bit;
-			this.imageList1.ImageSize = new System.Drawing.Size(16, 16);
+			this.imageList1.ImageSize = new System.Drawing.Size(64, 16);
 			// 
 			// Form1
 			// 

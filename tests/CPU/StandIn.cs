@@ -16,7 +16,7 @@ namespace WatchDogPRO.Tests.CPU
 
 		public StandIn(string argumente)
 		{
-			string exe = Path.Combine(Path.GetDirectoryName(typeof(StandIn).Assembly.Location), "../../../stubs/CpuStandIn/bin/Debug/CpuStandIn.exe");
+			string exe = Path.Combine(Path.GetDirectoryName(new Uri(typeof(StandIn).Assembly.CodeBase).LocalPath), "../../../stubs/CpuStandIn/bin/Debug/CpuStandIn.exe");
 			ProcessStartInfo info = new ProcessStartInfo("mono", "\"" + exe + "\" 5000 " + argumente);
 			info.UseShellExecute = false;
 			info.RedirectStandardOutput = true;
@@ -25,7 +25,8 @@ namespace WatchDogPRO.Tests.CPU
 			prozess.OutputDataReceived += delegate(object s, DataReceivedEventArgs e) { if (e.Data != null && e.Data.StartsWith("CPU-Stand-in")) bereit.Set(); };
 			prozess.Start();
 			prozess.BeginOutputReadLine();
-			if (!bereit.WaitOne(20000)) throw new Exception("Die Stand-in-CPU startet nicht (Port 5000 belegt?)");
+			while (!bereit.WaitOne(100))
+				if (prozess.HasExited) throw new Exception("Die Stand-in-CPU startet nicht (Port 5000 belegt?)");
 		}
 
 		/// <summary>hält die Stand-in-CPU an (sie antwortet nicht mehr) bzw. lässt sie weiterlaufen</summary>

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using System.Windows.Forms;
 
 namespace WatchDogPRO.Tests.Hardware
@@ -26,7 +27,10 @@ namespace WatchDogPRO.Tests.Hardware
 				foreach (Form f in new List<Form>(EnumerateOpen()))
 					if (f.Modal && f.Visible)
 					{
-						Gezeigt.Add(f.Text);
+						string text = f.Text;
+						FieldInfo meldung = f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
+						if (meldung != null) text += "|" + meldung.GetValue(f);
+						Gezeigt.Add(text);
 						if (schritte.Count == 0) { f.DialogResult = DialogResult.Cancel; continue; }
 						schritte.Dequeue()(f);
 						if (f.Visible) f.DialogResult = DialogResult.Cancel;
@@ -38,6 +42,12 @@ namespace WatchDogPRO.Tests.Hardware
 		static IEnumerable<Form> EnumerateOpen()
 		{
 			foreach (Form f in Application.OpenForms) yield return f;
+		}
+
+		/// <summary>beantwortet eine Meldung</summary>
+		public static Action<Form> Antwort(DialogResult antwort)
+		{
+			return f => f.DialogResult = antwort;
 		}
 
 		/// <summary>setzt das Steuerelement name (Text, Wert oder Auswahl)</summary>

@@ -27,12 +27,45 @@ namespace EvtaVel
 			while (Controls.Count > 0)
 				Controls[0].Dispose();
 			foreach (Operand operand in forcedList)
+				AddForced(operand);
+		}
+
+		/// <summary>
+		/// forct den Operanden: sein ForcenControl gibt den Wert vor, den der Programmzyklus nicht überschreibt
+		/// </summary>
+		public void AddForced(Operand operand)
+		{
+			operand.Forcen();
+			ForcenControl control = new ForcenControl(operand);
+			control.Dock = DockStyle.Top;
+			control.OnValueChanged += WertÜbernehmen;
+			Controls.Add(control);
+			Ziele();
+		}
+
+		/// <summary>
+		/// trägt die geforcten Ein-/Ausgänge und Merker in Abarbeitung.Geforct ein und setzt ihre Werte
+		/// </summary>
+		public void Ziele()
+		{
+			Abarbeitung.Geforct.Clear();
+			foreach (ForcenControl control in Controls)
 			{
-				operand.Forcen();
-				ForcenControl control = new ForcenControl(operand);
-				control.Dock = DockStyle.Top;
-				Controls.Add(control);
+				HardwareOperand hardware = control.operand as HardwareOperand;
+				if (hardware != null)
+					Abarbeitung.Geforct.Add(hardware.modul.PAIndex + hardware.WertIndex);
+				else if (control.operand is Merker)
+					Abarbeitung.Geforct.Add(0x10000 | control.operand.WertIndex);
+				WertÜbernehmen(control);
 			}
+		}
+
+		private void WertÜbernehmen(object sender)
+		{
+			ForcenControl control = (ForcenControl)sender;
+			if (control.operand is Merker)
+				Abarbeitung.Merker[control.operand.WertIndex] = control.Value.ToStdFloat();
+			control.operand.SetWert(new GFloat(control.Value.ToStdFloat(), control.operand.Wert.Einheit));
 		}
 
 		/// <summary>
@@ -47,6 +80,7 @@ namespace EvtaVel
 					break;
 				}
 			operand.ForcenAus();
+			Ziele();
 		}
 	}
 }

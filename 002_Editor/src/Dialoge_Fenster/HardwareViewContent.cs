@@ -61,6 +61,7 @@ namespace EvtaVel
 			this.AccessibleDescription = null;
 			this.AccessibleName = null;
 			this.Text = "Hardware";
+			this.Width = 220;
 			this.BackgroundImage = null;
 			this.CloseButton=false;
 			this.ControlBox=false;

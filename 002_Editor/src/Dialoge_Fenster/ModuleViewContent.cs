@@ -23,15 +23,17 @@ namespace EvtaVel
 			liste.ItemDrag += new ItemDragEventHandler(liste_ItemDrag);
 			Controls.Add(liste);
 			Text = "Module";
+			Width = 220;
 			HideOnClose = true;
 			ShowHint = DockState.DockLeft;
 		}
 
 		private void Eintrag(int grID, int version)
 		{
-			HardwareItem modul = (HardwareItem)ModulList.GetModul(grID, version);
-			ListViewItem eintrag = liste.Items.Add(modul.Name + " - " + modul.description.Split('\n')[0]);
-			eintrag.ToolTipText = modul.description;
+			IModul modul = ModulList.GetModul(grID, version);
+			string beschreibung = ((HardwareItem)modul).description;
+			ListViewItem eintrag = liste.Items.Add(modul.Name + " - " + beschreibung.Split('\n')[0]);
+			eintrag.ToolTipText = beschreibung;
 			eintrag.Tag = new int[] { grID, version };
 		}
 

@@ -25,6 +25,7 @@ namespace EvtaVel
 			liste.ItemDrag += new ItemDragEventHandler(liste_ItemDrag);
 			Controls.Add(liste);
 			Text = "Operatoren";
+			Width = 220;
 			HideOnClose = true;
 			ShowHint = DockState.DockRight;
 		}

@@ -100,7 +100,7 @@ namespace ProgrammSpace
 			si.AddValue("sName", sName);
 			si.AddValue("WInd", WertIndex);
 			si.AddValue("wert", wert, typeof(GFloat));
-			si.AddValue("werteber", privWertebereich);
+			si.AddValue("werteber", IsHardwareOperand ? OriginalWertebereich : privWertebereich); // die Hardware speichert ihren skalierten Bereich selbst
 		}
 
 		public string Name
@@ -227,7 +227,7 @@ namespace ProgrammSpace
 
 		private void ForcenCallBack(object sender, EventArgs e)
 		{
-			Forcen();
+			Form1.form.Forcen(this);
 		}
 
 		public virtual ContextMenu GetOperandContextMenu()

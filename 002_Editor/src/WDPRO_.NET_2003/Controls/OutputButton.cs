@@ -45,6 +45,7 @@ namespace EvtaVel.Controls
             button.SetBounds(0, 0, 10, 17);
             button.FlatStyle = FlatStyle.Flat;
             button.Enabled = false;
+            button.Click += new EventHandler(button_Click);
             this.Controls.Add(button);
         }
 
@@ -62,6 +63,7 @@ namespace EvtaVel.Controls
 
                 case Modus.Input:
                 case Modus.Indicator:
+                    button.Enabled = mode == Modus.Input;
                     break;
             }
         }

@@ -92,7 +92,7 @@ namespace DruckUtilities.ProjektDrucker
 			bool next;
 			Rectangle r = e.MarginBounds;
 			if (korrektur)
-				r.Offset(DruckDokument.SeitenrandKorrektur(args.Ausgabe));
+				r.Offset(-(int)e.PageSettings.HardMarginX, -(int)e.PageSettings.HardMarginY);
 
 			if (args.Vorbehandlung == true)
 			{

@@ -64,6 +64,8 @@ namespace EvtaVel.CpuComm
 		{
 			if (Dns.GetHostEntry(sServer) == null)
 				return false;
+			tcpClient.Close();
+			tcpClient = new TcpClient();
 			//Set Timeout for Client
 			this.tcpClient.ReceiveTimeout = 500;
 			//Make the TCP/IP Connection to PLC
