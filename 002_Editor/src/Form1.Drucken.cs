@@ -19,9 +19,9 @@ namespace EvtaVel
 			drucker = new Drucker();
 			ToolStripItem[] items = {
 				new ToolStripSeparator(),
-				new ToolStripMenuItem("Seite &einrichten...", null, menuSeiteEinrichten_Click),
-				new ToolStripMenuItem("Seiten&ansicht...", null, menuSeitenansicht_Click),
-				new ToolStripMenuItem("&Drucken...", null, menuDrucken_Click, Keys.Control | Keys.P) };
+				new ToolStripMenuItem("Seite &einrichten...", null, menuItemSeiteEinrichten_Click, "menuItemSeiteEinrichten"),
+				new ToolStripMenuItem("Seiten&ansicht...", null, menuItemSeitenansicht_Click, "menuItemSeitenansicht"),
+				new ToolStripMenuItem("&Drucken...", null, menuItemDrucken_Click, "menuItemDrucken") { ShortcutKeys = Keys.Control | Keys.P } };
 			int i = menuDatei.DropDownItems.Count;
 			foreach (ToolStripItem item in menuDatei.DropDownItems)
 				if (item.Text.Replace("&", "") == "Beenden")
@@ -55,14 +55,14 @@ namespace EvtaVel
 			}
 		}
 
-		private void menuSeiteEinrichten_Click(object sender, EventArgs e)
+		private void menuItemSeiteEinrichten_Click(object sender, EventArgs e)
 		{
 			SeiteEinrichtenDialog dialog = new SeiteEinrichtenDialog();
 			dialog.Dokument = drucker.Dokument;
 			dialog.ShowDialog(this);
 		}
 
-		private void menuSeitenansicht_Click(object sender, EventArgs e)
+		private void menuItemSeitenansicht_Click(object sender, EventArgs e)
 		{
 			DruckaufträgeErstellen();
 			using (DruckVorschauDialog dialog = new DruckVorschauDialog())
@@ -72,7 +72,7 @@ namespace EvtaVel
 			}
 		}
 
-		private void menuDrucken_Click(object sender, EventArgs e)
+		private void menuItemDrucken_Click(object sender, EventArgs e)
 		{
 			DruckaufträgeErstellen();
 			DruckerAuswahlDialog dialog = new DruckerAuswahlDialog();

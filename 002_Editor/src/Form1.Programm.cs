@@ -28,6 +28,7 @@ namespace EvtaVel
 			// Platzhalterbilder: Name des Operators (grün) oder seines Parameters (blau), der das Bild als erster benutzt
 			string[] namen = new string[100];
 			bool[] operatoren = new bool[100];
+			namen[MacroAufruf.Image] = "Makro";
 			foreach (int id in OperatorList.DefinirteOperatoren)
 			{
 				TreeItem op = (TreeItem)OperatorList.GetOperator(id);

@@ -120,7 +120,7 @@ namespace EvtaVel
 			bool ok = projekt.Kompilieren();
 			warningsAnsicht.FromList(projekt.MakeErrors);
 			StatusBarMessage(this, "Syntaxcheck: " + projekt.MakeErrors.Errors + " Fehler, " + (projekt.MakeErrors.Count - projekt.MakeErrors.Errors) + " Warnungen");
-			if (projekt.MakeErrors.Count > 0)
+			if (projekt.MakeErrors.Count > 0 && !warningsAnsicht.Visible)
 				warningsAnsicht.Show(dockPanel1);
 			return ok;
 		}

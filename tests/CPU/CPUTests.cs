@@ -104,10 +104,13 @@ namespace WatchDogPRO.Tests.CPU
 		public void VerbindenZeigtDenZustandFragtDenFehlendenPINUndSetztEinenNeuen()
 		{
 			using (new StandIn("--pin 1234"))
-			using (Ausfüller.PIN("1234"))
-			using (Form1 form = Verbinden())
 			{
-				Dialogwaechter.Beantworte(DialogResult.OK);
+				Form1 form;
+				using (Ausfüller.PIN("1234"))
+				{
+					Dialogwaechter.Beantworte(DialogResult.OK);
+					form = Verbinden();
+				}
 				Assert.True(form.komm.online);
 				Assert.False(form.komm.Status.PINCodeFehlt);
 				Assert.Equal("Stop", Statuszeile);
@@ -122,6 +125,7 @@ namespace WatchDogPRO.Tests.CPU
 				Klick("Trennen");
 				Assert.False(form.komm.online);
 				Assert.Equal("Offline", Statuszeile);
+				form.Dispose();
 			}
 		}
 

@@ -32,8 +32,9 @@ namespace WatchDogPRO.Tests.Hardware
 						if (meldung != null) text += "|" + meldung.GetValue(f);
 						Gezeigt.Add(text);
 						if (schritte.Count == 0) { f.DialogResult = DialogResult.Cancel; continue; }
-						schritte.Dequeue()(f);
-						if (f.Visible) f.DialogResult = DialogResult.Cancel;
+						try { schritte.Dequeue()(f); }
+						catch (Exception e) { Gezeigt.Add(e.Message); }
+						if (f.DialogResult == DialogResult.None) f.DialogResult = DialogResult.Cancel;
 					}
 			};
 			timer.Start();
@@ -50,24 +51,28 @@ namespace WatchDogPRO.Tests.Hardware
 			return f => f.DialogResult = antwort;
 		}
 
-		/// <summary>setzt das Steuerelement name (Text, Wert oder Auswahl)</summary>
+		/// <summary>setzt die Steuerelemente (Name, Beschriftung davor oder Nummer der Eingabe) und drückt OK</summary>
 		public static Action<Form> OK(params object[] nameWert)
 		{
 			return f =>
 			{
 				for (int i = 0; i < nameWert.Length; i += 2)
-					Setze(f, (string)nameWert[i], nameWert[i + 1]);
+					Setze(f, nameWert[i], nameWert[i + 1]);
 				Knopf(f, "OK").PerformClick();
 			};
 		}
 
 		/// <summary>das Steuerelement mit diesem Namen oder hinter der Beschriftung mit diesem Text</summary>
-		static void Setze(Form f, string name, object wert)
+		static void Setze(Form f, object name, object wert)
 		{
-			Control[] gefunden = f.Controls.Find(name, true);
-			Control c = gefunden.Length > 0 ? gefunden[0] : null;
+			Control c = null;
+			int n = name is int ? (int)name : -1;
+			foreach (Control k in f.Controls)
+				if (!(k is Label || k is Button) && n-- == 0) c = k;
+			Control[] gefunden = name is string ? f.Controls.Find((string)name, true) : new Control[0];
+			if (gefunden.Length > 0) c = gefunden[0];
 			for (int i = 0; c == null; i++)
-				if (f.Controls[i] is Label && f.Controls[i].Text == name) c = f.Controls[i + 1];
+				if (f.Controls[i] is Label && f.Controls[i].Text == (string)name) c = f.Controls[i + 1];
 			if (c is NumericUpDown) ((NumericUpDown)c).Value = Convert.ToDecimal(wert);
 			else if (c is ListControl) ((ListControl)c).SelectedIndex = (int)wert;
 			else c.Text = (string)wert;

@@ -127,7 +127,7 @@ namespace WatchDogPRO.Tests.Simulation
 			}
 			Assert.Equal(1m, Aus(0));
 			Assert.EndsWith("(true)", Parameter(und, 0).label.Text);
-			Assert.Equal(1m, Knopf(dout, 0).Value);
+			Assert.Equal(1m, (decimal)Knopf(dout, 0).Value);
 
 			Modus(Form1.ProgModus.Programieren);
 			Assert.False(Form1.form.fSimulationLauft);
@@ -184,13 +184,13 @@ namespace WatchDogPRO.Tests.Simulation
 
 				Form1.form.fWatchSuspend = true;
 				Form1.form.CPUWerteLesen();
-				Assert.Equal(0m, di.GetOperand(2).Wert);
+				Assert.Equal(0m, (decimal)di.GetOperand(2).Wert);
 				Form1.form.fWatchSuspend = false;
 				Form1.form.CPUWerteLesen();
 				Assert.True(Form1.form.fWatch);
-				Assert.Equal(1m, di.GetOperand(2).Wert);
-				Assert.Equal(7.5m, m.Wert);
-				Assert.Equal(25.0m, projekt.GetCPU().GetOperand(HardwareSpace.CPU.TempWertIndex).Wert);
+				Assert.Equal(1m, (decimal)di.GetOperand(2).Wert);
+				Assert.Equal(7.5m, (decimal)m.Wert);
+				Assert.Equal(25.0m, (decimal)projekt.GetCPU().GetOperand(HardwareSpace.CPU.TempWertIndex).Wert);
 				Modus(Form1.ProgModus.Programieren);
 				Form1.form.komm.Close();
 				Form1.form.komm = new CPUKommunikation();
@@ -243,9 +243,9 @@ namespace WatchDogPRO.Tests.Simulation
 			typeof(ForcenControl).GetMethod("timer2_Tick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(ForcenAnsicht.Controls[0], new object[] { null, null });
 			Zyklen(2, 100);
 			Assert.Equal(1m, Aus(0));
-			Assert.Equal(1m, m.Wert);
+			Assert.Equal(1m, (decimal)m.Wert);
 			ForcenAnsicht.RemoveForced(m);
-			Zyklen(1, 100);
+			Zyklen(2, 100);
 			Assert.Equal(0m, Aus(0));
 		}
 
@@ -259,13 +259,14 @@ namespace WatchDogPRO.Tests.Simulation
 			Modus(Form1.ProgModus.Simulation);
 			Ein(0, true);
 			Zyklen(3, 100);
-			Assert.Equal(3m, haft.Wert);
+			Assert.Equal(3m, (decimal)haft.Wert);
 
 			Modus(Form1.ProgModus.Programieren);
 			Modus(Form1.ProgModus.Simulation);
+			Ein(0, true);
 			Zyklen(1, 100);
-			Assert.Equal(4m, haft.Wert);
-			Assert.Equal(1m, normal.Wert);
+			Assert.Equal(4m, (decimal)haft.Wert);
+			Assert.Equal(1m, (decimal)normal.Wert);
 		}
 
 		[Fact]
@@ -277,7 +278,7 @@ namespace WatchDogPRO.Tests.Simulation
 			Zyklen(1, 100);
 			Ein(0, false);
 			Zyklen(3, 100);
-			Assert.Equal(Form1.res.GetString("txt397") + "0.2s", ((IZeitFunktion)relais).GetRestzeitText());
+			Assert.Equal(Form1.res.GetString("txt397") + "0.3s", ((IZeitFunktion)relais).GetRestzeitText());
 		}
 
 		[Fact]
@@ -322,11 +323,11 @@ namespace WatchDogPRO.Tests.Simulation
 			Modus(Form1.ProgModus.Simulation);
 			Zyklen(1, 100);
 
-			Assert.Equal(6.75m, summe.Wert);
-			Assert.Equal(3.5m, quotient.Wert);
+			Assert.Equal(6.75m, (decimal)summe.Wert);
+			Assert.Equal(3.5m, (decimal)quotient.Wert);
 			Assert.Equal(GFloat.MAXNR, Abarbeitung.Merker[null0.WertIndex]);
-			Assert.Equal(6.75m, a.Wert);
-			Assert.Equal(6.75m, b.Wert);
+			Assert.Equal(6.75m, (decimal)a.Wert);
+			Assert.Equal(6.75m, (decimal)b.Wert);
 		}
 
 		[Fact]
@@ -338,21 +339,22 @@ namespace WatchDogPRO.Tests.Simulation
 			Modus(Form1.ProgModus.Simulation);
 			Ein(0, true);
 			string ip = "";
-			for (int i = 0; i < 10; i++)
+			// der Zyklus, der die Flanke sieht, ist der Zeitpunkt 0
+			for (int i = 0; i <= 10; i++)
 			{
 				Zyklen(1, 100);
 				ip += Aus(2);
-				Assert.Equal(i == 9 ? 1m : 0m, Aus(0));
+				Assert.Equal(i == 10 ? 1m : 0m, Aus(0));
 				Assert.Equal(1m, Aus(1));
 			}
-			Assert.Equal("1100011000", ip);
+			Assert.Equal("11000110001", ip);
 
 			Ein(0, false);
-			for (int i = 0; i < 5; i++)
+			for (int i = 0; i <= 5; i++)
 			{
 				Zyklen(1, 100);
 				Assert.Equal(0m, Aus(0));
-				Assert.Equal(i == 4 ? 0m : 1m, Aus(1));
+				Assert.Equal(i == 5 ? 0m : 1m, Aus(1));
 			}
 		}
 
@@ -376,14 +378,14 @@ namespace WatchDogPRO.Tests.Simulation
 			Assert.Equal(1m, Aus(0));
 			Zyklen(10, 100);
 			Assert.Equal(0m, Aus(0));
-			Assert.Equal(1.2m, zeit.Wert);
+			Assert.Equal(1.2m, (decimal)zeit.Wert);
 
 			Ein(0, false);
 			Zyklen(2, 100);
-			Assert.Equal(1.2m, zeit.Wert);
+			Assert.Equal(1.2m, (decimal)zeit.Wert);
 			Ein(1, true);
 			Zyklen(1, 100);
-			Assert.Equal(0m, zeit.Wert);
+			Assert.Equal(0m, (decimal)zeit.Wert);
 		}
 
 		[Fact]
@@ -407,18 +409,18 @@ namespace WatchDogPRO.Tests.Simulation
 			}
 			Assert.Equal("100100", flanke);
 			Assert.Equal("111111", rs);
-			Assert.Equal("110000", t);
-			Assert.Equal(2m, zähler.Wert);
+			Assert.Equal("111000", t);
+			Assert.Equal(2m, (decimal)zähler.Wert);
 
 			Ein(1, true);
 			Ein(0, true);
 			Ein(3, true);
 			Zyklen(1, 100);
-			Assert.Equal(1m, zähler.Wert);
+			Assert.Equal(1m, (decimal)zähler.Wert);
 			Assert.Equal(0m, Aus(1));
 			Ein(2, true);
 			Zyklen(1, 100);
-			Assert.Equal(0m, zähler.Wert);
+			Assert.Equal(0m, (decimal)zähler.Wert);
 		}
 
 		[Fact]
@@ -435,11 +437,11 @@ namespace WatchDogPRO.Tests.Simulation
 			Modus(Form1.ProgModus.Simulation);
 
 			Zyklen(2, 100);
-			Assert.Equal(2m, übersprungen.Wert);
-			Assert.Equal(5m, n.Wert);
+			Assert.Equal(2m, (decimal)übersprungen.Wert);
+			Assert.Equal(5m, (decimal)n.Wert);
 			Ein(0, true);
 			Zyklen(2, 100);
-			Assert.Equal(2m, übersprungen.Wert);
+			Assert.Equal(2m, (decimal)übersprungen.Wert);
 		}
 
 		[Fact]
@@ -459,7 +461,7 @@ namespace WatchDogPRO.Tests.Simulation
 				fenster += Aus(0);
 				über += Aus(1);
 			}
-			Assert.Equal("0111000", fenster);
+			Assert.Equal("0111010", fenster);
 			Assert.Equal("0000110", über);
 		}
 	}

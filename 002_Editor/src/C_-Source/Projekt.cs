@@ -270,14 +270,14 @@ namespace EvtaVel
 					PushChange();
 					undoEintragInfosUsed--;
 					SoapFormatter formatter = new SoapFormatter();
-					(undoEintragInfos[undoEintragInfosUsed-1] as CUndoEintrag).UndoStream.Position = 0;
-					CProjekt _projekt = (CProjekt)formatter.Deserialize((undoEintragInfos[undoEintragInfosUsed-1] as CUndoEintrag).UndoStream);
+					CProjekt _projekt = (CProjekt)formatter.Deserialize(new MemoryStream((undoEintragInfos[undoEintragInfosUsed-1] as CUndoEintrag).UndoStream.ToArray())); // Mono schließt den gelesenen Strom
 					undoEintragInfosUsed--;
 					_projekt.Datei = Datei;
 					_projekt.undoEintragInfosUsed = undoEintragInfosUsed;
 					_projekt.undoEintragInfos = undoEintragInfos;
 					if(_projekt.Deserialisierung()) 
 					{
+						_projekt.fGeändertSeitLoad = true; // Rückgängig ändert das Projekt gegenüber der Datei
 						return _projekt;
 					}
 				}
@@ -305,13 +305,13 @@ namespace EvtaVel
 				{
 					undoEintragInfosUsed++;
 					SoapFormatter formatter = new SoapFormatter();
-					(undoEintragInfos[undoEintragInfosUsed] as CUndoEintrag).UndoStream.Position = 0;
-					CProjekt _projekt = (CProjekt)formatter.Deserialize((undoEintragInfos[undoEintragInfosUsed] as CUndoEintrag).UndoStream);
+					CProjekt _projekt = (CProjekt)formatter.Deserialize(new MemoryStream((undoEintragInfos[undoEintragInfosUsed] as CUndoEintrag).UndoStream.ToArray())); // Mono schließt den gelesenen Strom
 					_projekt.Datei = Datei;
 					_projekt.undoEintragInfosUsed = undoEintragInfosUsed;
 					_projekt.undoEintragInfos = undoEintragInfos;
 					if(_projekt.Deserialisierung()) 
 					{
+						_projekt.fGeändertSeitLoad = true; // Rückgängig ändert das Projekt gegenüber der Datei
 						return _projekt;
 					}
 				}

@@ -35,9 +35,10 @@ namespace DruckUtilities
         {
             if ( dokument== null )
                 return false;
-            RegionInfo r = RegionInfo.CurrentRegion;
+            //Mono rechnet die Ränder selbst in mm um
+            bool metrisch = RegionInfo.CurrentRegion.IsMetric && Type.GetType("Mono.Runtime") == null;
 
-            if (r.IsMetric)
+            if (metrisch)
             {
                 dialog.PageSettings.Margins 
                     = Umrechnung.inch2mm(dialog.PageSettings.Margins);
@@ -50,7 +51,7 @@ namespace DruckUtilities
                 return true;
 
             }
-            if (r.IsMetric)
+            if (metrisch)
             {
                 dialog.PageSettings.Margins
                     = Umrechnung.mm2inch(dialog.PageSettings.Margins);

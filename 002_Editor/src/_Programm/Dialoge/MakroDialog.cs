@@ -26,6 +26,10 @@ namespace EvtaVel.Dialoge
 				return Fehler(Form1.res.GetString("txt62"));
 			if (projekt.IsMacroNameVorhanden(textBoxName.Text))
 				return Fehler(string.Format(Form1.res.GetString("txt286").Replace("\\n", "\n"), textBoxName.Text));
+			int anzahl; // Mono übernimmt eine getippte Zahl erst beim Verlassen des Feldes
+			if (!int.TryParse(numericUpDownParameter.Text, out anzahl) || anzahl < 0 || anzahl > 31)
+				return Fehler(Form1.res.GetString("txt62"));
+			numericUpDownParameter.Value = anzahl;
 			return true;
 		}
 	}

@@ -30,8 +30,11 @@ namespace EvtaVel.Dialoge
 
 		protected override bool Übernehmen()
 		{
+			int tiefe; // Mono übernimmt eine getippte Zahl erst beim Verlassen des Feldes
+			if (!int.TryParse(numericUpDownUndo.Text, out tiefe) || tiefe < 0 || tiefe > 100)
+				return Fehler(Form1.res.GetString("txt62"));
 			optionen.LoeschenBestaetigen = checkBoxLöschen.Checked;
-			optionen.UndoTiefe = (int)numericUpDownUndo.Value;
+			optionen.UndoTiefe = tiefe;
 			optionen.HaftmerkerHervorheben = checkBoxHaftmerker.Checked;
 			optionen.fDebug = checkBoxDebug.Checked;
 			optionen.Verbindung = (CPUKommunikation.KommunikationsArten)comboBoxVerbindung.SelectedIndex;

@@ -32,24 +32,8 @@ namespace DruckUtilities
 			}
 			else
 				SeitenrandKorrekturEnable = false;
-			//Mono (libgdiplus) setzt Text im PostScript des Druckers falsch: die Seite wird dort als Bild mit 300 dpi gedruckt.
-			Bitmap bild = null;
-			Graphics g = e.Graphics;
-			if (SeitenrandKorrekturEnable && Type.GetType("Mono.Runtime") != null)
-			{
-				bild = new Bitmap(e.PageBounds.Width * 3, e.PageBounds.Height * 3);
-				g = Graphics.FromImage(bild);
-				g.Clear(Color.White);
-				g.ScaleTransform(3, 3);
-			}
-			System.Drawing.Printing.PrintPageEventArgs ne = new System.Drawing.Printing.PrintPageEventArgs(g, r, e.PageBounds, e.PageSettings);
+			System.Drawing.Printing.PrintPageEventArgs ne = new System.Drawing.Printing.PrintPageEventArgs(e.Graphics, r, e.PageBounds, e.PageSettings);
 			base.OnPrintPage (ne);
-			if (bild != null)
-			{
-				g.Dispose();
-				e.Graphics.DrawImage(bild, e.PageBounds);
-				bild.Dispose();
-			}
 			e.Cancel = ne.Cancel;
 			e.HasMorePages = ne.HasMorePages;
 		}

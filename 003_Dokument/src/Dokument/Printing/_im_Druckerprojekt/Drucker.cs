@@ -24,7 +24,22 @@ namespace DruckUtilities.ProjektDrucker
 			protected override void OnPrintPage(System.Drawing.Printing.PrintPageEventArgs e)
 			{
 				base.OnPrintPage (e);
-				e.HasMorePages = drucker.DruckeAuftrag(SeitenrandKorrekturEnable, e);
+				//Mono (libgdiplus) setzt Text im PostScript des Druckers falsch: dort wird die Seite als Bild mit 300 dpi gedruckt.
+				if (SeitenrandKorrekturEnable && System.Type.GetType("Mono.Runtime") != null)
+				{
+					using (Bitmap bild = new Bitmap(e.PageBounds.Width * 3, e.PageBounds.Height * 3))
+					{
+						using (Graphics g = Graphics.FromImage(bild))
+						{
+							g.Clear(Color.White);
+							g.ScaleTransform(3, 3);
+							e.HasMorePages = drucker.DruckeAuftrag(false, new Printing.PrintPageEventArgs(g, e.MarginBounds, e.PageBounds, e.PageSettings));
+						}
+						e.Graphics.DrawImage(bild, e.PageBounds);
+					}
+				}
+				else
+					e.HasMorePages = drucker.DruckeAuftrag(SeitenrandKorrekturEnable, e);
 			}
 		}
 
@@ -92,7 +107,7 @@ namespace DruckUtilities.ProjektDrucker
 			bool next;
 			Rectangle r = e.MarginBounds;
 			if (korrektur)
-				r.Offset(-(int)e.PageSettings.HardMarginX, -(int)e.PageSettings.HardMarginY);
+				r.Offset(DruckDokument.SeitenrandKorrektur(args.Ausgabe));
 
 			if (args.Vorbehandlung == true)
 			{

@@ -116,11 +116,8 @@ namespace EvtaVel.CpuComm
 			int a;
 			try
 			{
-				do
-				{
+				while (tcpClient.Available > 0)
 					a = stream.ReadByte();
-				} 
-				while (a >= 0);
 			}
 			catch
 			{
