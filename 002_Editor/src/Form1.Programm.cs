@@ -29,6 +29,7 @@ namespace EvtaVel
 			string[] namen = new string[100];
 			bool[] operatoren = new bool[100];
 			namen[MacroAufruf.Image] = "Makro";
+			namen[99] = "Parameter";
 			foreach (int id in OperatorList.DefinirteOperatoren)
 			{
 				TreeItem op = (TreeItem)OperatorList.GetOperator(id);

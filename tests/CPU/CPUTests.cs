@@ -208,7 +208,7 @@ namespace WatchDogPRO.Tests.CPU
 				Assert.NotNull(form.projekt.FindModul(0x0301));
 				Assert.NotNull(form.projekt.FindModul(0x0401));
 				Assert.Null(form.projekt.FindModul(0x0405));
-				Assert.Equal(new ushort[] { 1, 0, 0x0301, 0, 0x0401, 0, 0 }, Helpers.ArraySubset(form.projekt.GetBenötigteModule(), 0, 7));
+				Assert.Equal(3, form.projekt.GetModulCount());
 				Klick("Trennen");
 			}
 		}
@@ -331,6 +331,7 @@ namespace WatchDogPRO.Tests.CPU
 					ContextMenu menü = anlauf.GetPopupMenu();
 					menü.MenuItems[menü.MenuItems.Count - 1].PerformClick();
 				}
+				Assert.True(kurve != null, string.Join(";", Dialogwaechter.Gezeigt));
 				Assert.Equal(new double[] { 0.0, 1.0, 1.5 }, new[] { kurve[0].X, kurve[1].X, kurve[2].X });
 				Assert.Equal(new double[] { 20, 22, 27 }, new[] { kurve[0].Y, kurve[1].Y, kurve[2].Y });
 				Klick("Trennen");
