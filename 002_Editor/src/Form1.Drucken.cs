@@ -3,7 +3,6 @@ using System.Collections;
 using System.Windows.Forms;
 using DruckUtilities;
 using DruckUtilities.ProjektDrucker;
-using ProgrammSpace;
 using ZenlaDor.DruckAufträge;
 using ZenlaDor.DruckAufträge.Grundformen;
 
@@ -22,12 +21,9 @@ namespace EvtaVel
 				new ToolStripMenuItem("Seite &einrichten...", null, menuItemSeiteEinrichten_Click, "menuItemSeiteEinrichten"),
 				new ToolStripMenuItem("Seiten&ansicht...", null, menuItemSeitenansicht_Click, "menuItemSeitenansicht"),
 				new ToolStripMenuItem("&Drucken...", null, menuItemDrucken_Click, "menuItemDrucken") { ShortcutKeys = Keys.Control | Keys.P } };
-			int i = menuDatei.DropDownItems.Count;
-			foreach (ToolStripItem item in menuDatei.DropDownItems)
-				if (item.Text.Replace("&", "") == "Beenden")
-					i = menuDatei.DropDownItems.IndexOf(item);
-			if (i > 0 && i < menuDatei.DropDownItems.Count && menuDatei.DropDownItems[i - 1] is ToolStripSeparator)
-				i--;
+			int i = menuDatei.DropDownItems.IndexOfKey("menuItemBeenden") - 1;	// vor den Trennstrich über Beenden
+			if (i < 0)
+				i = menuDatei.DropDownItems.Count;
 			foreach (ToolStripItem item in items)
 				menuDatei.DropDownItems.Insert(i++, item);
 		}

@@ -131,8 +131,7 @@ namespace EvtaVel
 		/// </summary>
 		public void Forcen(Operand operand)
 		{
-			if (!operand.IsForced)
-				forcenView.AddForced(operand);
+			forcenView.AddForced(operand);
 			forcenView.Show(dockPanel1);
 		}
 	}

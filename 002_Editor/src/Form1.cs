@@ -130,7 +130,7 @@ namespace EvtaVel
 		/// </summary>
 		public void KontextHilfeAnzeigen(IOperator item)
 		{
-			string datei = Path.Combine(Path.Combine(Path.GetDirectoryName(typeof(Form1).Assembly.Location), "Hilfe"), OperatorList.GetHilfeFileName(item.GetID()));
+			string datei = Path.Combine(Path.Combine(Path.GetDirectoryName(new Uri(typeof(Form1).Assembly.CodeBase).LocalPath), "Hilfe"), OperatorList.GetHilfeFileName(item.GetID()));
 			hilfeFenster.Text = "Hilfe: " + item.Name;
 			if (File.Exists(datei))
 				hilfeText.LoadFile(datei);

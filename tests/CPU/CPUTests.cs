@@ -1,7 +1,10 @@
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using Be.Windows.Forms;
 using EvtaVel;
@@ -13,7 +16,7 @@ using WatchDogPRO.Tests.Editor;
 using Xunit;
 using FeldTyp = EvtaVel.CpuComm.CPUKommunikation.FeldTyp;
 
-namespace WatchDogPRO.Tests.CPU
+namespace WatchDogPRO.Tests.Cpu
 {
 	/// <summary>
 	/// Die Jobs des CPU-Menüs gegen die Stand-in-CPU (TCP/IP auf 127.0.0.1).
@@ -107,19 +110,13 @@ namespace WatchDogPRO.Tests.CPU
 			{
 				Form1 form;
 				using (Ausfüller.PIN("1234"))
-				{
-					Dialogwaechter.Beantworte(DialogResult.OK);
 					form = Verbinden();
-				}
 				Assert.True(form.komm.online);
 				Assert.False(form.komm.Status.PINCodeFehlt);
 				Assert.Equal("Stop", Statuszeile);
 
 				using (Ausfüller.PIN("4321"))
-				{
-					Dialogwaechter.Beantworte(DialogResult.OK);
 					Klick("PIN-Code ändern...");
-				}
 				Assert.Equal(0x8000 | 4321, AusDerCPU(FeldTyp.PINCode, 0, 1)[0]);
 
 				Klick("Trennen");
@@ -291,12 +288,9 @@ namespace WatchDogPRO.Tests.CPU
 					icon = f.Icon;
 					IByteProvider bytes = ((HexBox)f.Controls.Find("hexBox1", true)[0]).ByteProvider;
 					for (long i = 0; i < bytes.Length; i++) gezeigt.Add(bytes.ReadByte(i));
-					return true;
+					return false;
 				}))
-				{
-					Dialogwaechter.Beantworte(DialogResult.Cancel);
 					Klick("Test-Array...");
-				}
 				Assert.Equal(16, icon.Width);
 				Assert.Equal(372, gezeigt.Count);
 				Assert.Equal(new byte[] { 0x12, 0x34, 0xAB, 0xCD }, gezeigt.GetRange(200, 4).ToArray());
@@ -324,14 +318,12 @@ namespace WatchDogPRO.Tests.CPU
 					if (!(f is StartanlaufDialog)) return false;
 					((MenuItem)Feld(f, "menuItemGetCurve")).PerformClick();
 					kurve = (ZedGraph.PointPairList)((ZedGraph.LineItem)Feld(f, "curve")).Points;
-					return true;
+					return false;
 				}))
 				{
-					Dialogwaechter.Beantworte(DialogResult.Cancel);
 					ContextMenu menü = anlauf.GetPopupMenu();
 					menü.MenuItems[menü.MenuItems.Count - 1].PerformClick();
 				}
-				Assert.True(kurve != null, string.Join(";", Dialogwaechter.Gezeigt));
 				Assert.Equal(new double[] { 0.0, 1.0, 1.5 }, new[] { kurve[0].X, kurve[1].X, kurve[2].X });
 				Assert.Equal(new double[] { 20, 22, 27 }, new[] { kurve[0].Y, kurve[1].Y, kurve[2].Y });
 				Klick("Trennen");
@@ -361,6 +353,105 @@ namespace WatchDogPRO.Tests.CPU
 				}
 				Assert.Equal(Text("txt397") + "12.5s", text);
 				projekt.progModus = Form1.ProgModus.Programieren;
+				Klick("Trennen");
+			}
+		}
+
+		[Fact]
+		public void SchweigendeCPUWirdAlsKeineVerbindungGemeldetUndDieVerbindungGehtDanachWeiter()
+		{
+			using (StandIn standIn = new StandIn(""))
+			using (Form1 form = Verbinden())
+			{
+				standIn.Anhalten(true);
+				Klick("Run");
+				Assert.Equal(Text("txt10"), Statuszeile);
+				Assert.NotEqual(CommERROR.ERRORs.OK, form.komm.readError.errorState);
+				standIn.Anhalten(false);
+				Klick("Run");
+				Assert.Equal("Run", Statuszeile);
+				Klick("Trennen");
+			}
+		}
+
+		[Fact]
+		public void AntwortMitFalschemIndexWirdVerworfen()
+		{
+			TcpListener cpu = new TcpListener(IPAddress.Loopback, 5000);
+			cpu.Start();
+			new Thread(delegate()
+			{
+				using (TcpClient client = cpu.AcceptTcpClient())
+				{
+					// antwortet auf jede Anfrage mit 24 Worten 0x5555, aber für den Index dahinter
+					NetworkStream s = client.GetStream();
+					byte[] rx = new byte[100], tx = new byte[100];
+					while (s.Read(rx, 0, 2) == 2 && s.Read(rx, 2, 2 * (rx[1] & 0x3F) + 1) > 0)
+					{
+						tx[0] = rx[0];
+						tx[1] = 26;
+						tx[2] = (byte)(rx[2] + 1);
+						tx[3] = rx[3];
+						for (int i = 4; i < 52; i++) tx[i] = 0x55;
+						CRC.CRCsGenerieren(tx);
+						s.Write(tx, 0, 55);
+					}
+				}
+			}) { IsBackground = true }.Start();
+			try
+			{
+				using (Form1 form = Verbinden())
+				{
+					Assert.True(form.komm.online);
+					Assert.Equal(Text("txt10"), Statuszeile);
+					ushort[] status = new ushort[4];
+					Assert.Equal(CommERROR.ERRORs.IndexFehler, form.komm.GetCPUArray(FeldTyp.Status, ref status).errorState);
+					Assert.Equal(new ushort[4], status);
+					Klick("Trennen");
+				}
+			}
+			finally
+			{
+				cpu.Stop();
+			}
+		}
+
+		[Fact]
+		public void LeseauftragOhneWorteBeendetDieVerbindungNicht()
+		{
+			using (new StandIn(""))
+			using (Form1 form = Verbinden())
+			{
+				ushort[] leer = new ushort[0];
+				Assert.Equal(CommERROR.ERRORs.OK, form.komm.GetCPUArray(FeldTyp.Status, ref leer).errorState);
+				Klick("Run");
+				Assert.Equal("Run", Statuszeile);
+				Klick("Trennen");
+			}
+		}
+
+		[Fact]
+		public void WartendeAufträgeLaufenNachIhrerPriorität()
+		{
+			using (StandIn standIn = new StandIn(""))
+			using (Form1 form = Verbinden())
+			{
+				ushort[] wort = { 1 };
+				standIn.Anhalten(true);
+				List<CPUKommunikation.CommInfo> aufträge = new List<CPUKommunikation.CommInfo>();
+				aufträge.Add(form.komm.WriteCPUArray(FeldTyp.ForceArray, wort, 0, 1, 5000, CPUKommunikation.CompletedInfo.Ausgabe.Still, 0));
+				Thread.Sleep(300);
+				aufträge.Add(form.komm.WriteCPUArray(FeldTyp.Konfiguration, wort, 0, 1, -1, CPUKommunikation.CompletedInfo.Ausgabe.Still, 2));
+				aufträge.Add(form.komm.WriteCPUArray(FeldTyp.Konstanten, wort, 0, 1, -1, CPUKommunikation.CompletedInfo.Ausgabe.Still, 0));
+				aufträge.Add(form.komm.WriteCPUArray(FeldTyp.MMCTabelle, wort, 0, 1, -1, CPUKommunikation.CompletedInfo.Ausgabe.Still, 1));
+				standIn.Anhalten(false);
+				List<string> geschrieben = new List<string>();
+				for (int i = 0; i < 100 && geschrieben.Count < 4; i++)
+				{
+					Thread.Sleep(50);
+					lock (standIn.Ausgabe) geschrieben = standIn.Ausgabe.FindAll(z => z.StartsWith("Feld"));
+				}
+				Assert.Equal(new[] { "Feld 10 wird geschrieben", "Feld 4 wird geschrieben", "Feld 18 wird geschrieben", "Feld 8 wird geschrieben" }, geschrieben);
 				Klick("Trennen");
 			}
 		}

@@ -2,10 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 
-namespace WatchDogPRO.Tests.CPU
+namespace WatchDogPRO.Tests.Cpu
 {
 	/// <summary>
 	/// Startet die Stand-in-CPU (stubs/CpuStandIn) als Kindprozess auf 127.0.0.1:5000 und beendet sie wieder.
@@ -13,6 +14,8 @@ namespace WatchDogPRO.Tests.CPU
 	public sealed class StandIn : IDisposable
 	{
 		readonly Process prozess;
+		/// <summary>die Zeilen, die die Stand-in-CPU ausgibt</summary>
+		public readonly List<string> Ausgabe = new List<string>();
 
 		public StandIn(string argumente)
 		{
@@ -22,7 +25,12 @@ namespace WatchDogPRO.Tests.CPU
 			info.RedirectStandardOutput = true;
 			ManualResetEvent bereit = new ManualResetEvent(false);
 			prozess = new Process { StartInfo = info };
-			prozess.OutputDataReceived += delegate(object s, DataReceivedEventArgs e) { if (e.Data != null && e.Data.StartsWith("CPU-Stand-in")) bereit.Set(); };
+			prozess.OutputDataReceived += delegate(object s, DataReceivedEventArgs e)
+			{
+				if (e.Data == null) return;
+				lock (Ausgabe) Ausgabe.Add(e.Data);
+				if (e.Data.StartsWith("CPU-Stand-in")) bereit.Set();
+			};
 			prozess.Start();
 			prozess.BeginOutputReadLine();
 			while (!bereit.WaitOne(100))
@@ -43,18 +51,30 @@ namespace WatchDogPRO.Tests.CPU
 	}
 
 	/// <summary>
-	/// Füllt modale Dialoge aus, bevor der Dialogwaechter sie beantwortet: als Nachrichtenfilter läuft er vor
-	/// jedem Timer. Die Handlung gibt true zurück, wenn sie den Dialog erledigt hat.
+	/// Bedient, solange er besteht, statt des Dialogwaechters die modalen Fenster: die Handlung füllt und schließt
+	/// die ihren (true), die übrigen werden abgebrochen.
 	/// </summary>
-	public sealed class Ausfüller : IMessageFilter, IDisposable
+	public sealed class Ausfüller : IDisposable
 	{
-		readonly Func<Form, bool> handlung;
+		readonly System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 50 };
+		readonly System.Windows.Forms.Timer wächter = (System.Windows.Forms.Timer)typeof(Editor.Dialogwaechter).GetField("timer", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
 		readonly List<Form> erledigt = new List<Form>();
 
 		public Ausfüller(Func<Form, bool> handlung)
 		{
-			this.handlung = handlung;
-			Application.AddMessageFilter(this);
+			if (wächter != null) wächter.Stop();
+			timer.Tick += delegate
+			{
+				List<Form> offen = new List<Form>();
+				foreach (Form f in Application.OpenForms) offen.Add(f);
+				foreach (Form f in offen)
+					if (f.Modal && f.Visible && !erledigt.Contains(f))
+					{
+						erledigt.Add(f);
+						if (!handlung(f)) f.DialogResult = DialogResult.Cancel;
+					}
+			};
+			timer.Start();
 		}
 
 		public static Ausfüller PIN(string pin)
@@ -63,22 +83,15 @@ namespace WatchDogPRO.Tests.CPU
 			{
 				if (!(f is EvtaVel.Dialoge.PINDialog)) return false;
 				foreach (Control c in f.Controls) if (c is TextBox) c.Text = pin;
+				f.DialogResult = DialogResult.OK;
 				return true;
 			});
 		}
 
-		public bool PreFilterMessage(ref Message m)
-		{
-			List<Form> offen = new List<Form>();
-			foreach (Form f in Application.OpenForms) offen.Add(f);
-			foreach (Form f in offen)
-				if (f.Modal && f.Visible && !erledigt.Contains(f) && handlung(f)) erledigt.Add(f);
-			return false;
-		}
-
 		public void Dispose()
 		{
-			Application.RemoveMessageFilter(this);
+			timer.Dispose();
+			if (wächter != null) wächter.Start();
 		}
 	}
 }

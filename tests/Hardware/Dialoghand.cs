@@ -20,7 +20,8 @@ namespace WatchDogPRO.Tests.Hardware
 			Gezeigt.Clear();
 			schritte.Clear();
 			foreach (Action<Form> s in folge) schritte.Enqueue(s);
-			if (timer != null) return;
+			Wächter(false);
+			if (timer != null) { timer.Start(); return; }
 			timer = new Timer { Interval = 50 };
 			timer.Tick += delegate
 			{
@@ -38,6 +39,19 @@ namespace WatchDogPRO.Tests.Hardware
 					}
 			};
 			timer.Start();
+		}
+
+		/// <summary>gibt die modalen Fenster wieder dem Dialogwaechter der anderen Tests</summary>
+		public static void Ende()
+		{
+			if (timer != null) timer.Stop();
+			Wächter(true);
+		}
+
+		static void Wächter(bool an)
+		{
+			Timer t = (Timer)typeof(Editor.Dialogwaechter).GetField("timer", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+			if (t != null) t.Enabled = an;
 		}
 
 		static IEnumerable<Form> EnumerateOpen()

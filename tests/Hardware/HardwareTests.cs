@@ -15,6 +15,8 @@ namespace WatchDogPRO.Tests.Hardware
 
 		public void Dispose()
 		{
+			D.Ende();
+			Form1.DragedItem = null;
 			fenster.Dispose();
 		}
 
@@ -67,7 +69,7 @@ namespace WatchDogPRO.Tests.Hardware
 		public void ModuleHinzufügenAdressierenLöschenKopieren()
 		{
 			HardwareView view = Projekt();
-			D.Bediene(D.OK(), D.OK(0, 1), D.OK("Feldbustyp", 2));
+			D.Bediene(D.Antwort(DialogResult.OK), D.OK(0, 1), D.OK("Feldbustyp", 2));
 			IModul cpu = Ziehen(view, 0, 0x200);
 			Ziehen(view, 0, 0x200);
 			IModul di = Ziehen(view, 3, 1), am = Ziehen(view, 2, 1), di2 = Ziehen(view, 3, 1), ji = Ziehen(view, 10, 1), fbc = Ziehen(view, 20, 1);
@@ -76,6 +78,12 @@ namespace WatchDogPRO.Tests.Hardware
 			Assert.Equal(new object[] { cpu, am, di, di2, ji, fbc }, view.GetModulArray());
 			Assert.Equal("I1      [0..5.000]A", ji.Nodes[0].Text);
 			Assert.Equal("G2FBC (5)  ProfibusDP-V1", ((TreeNode)fbc).Text);
+
+			Form1.DragedItem = OperatorList.GetOperator(10);
+			System.Drawing.Point p = view.PointToScreen(di.Nodes[0].Bounds.Location);
+			DragEventArgs über = new DragEventArgs(null, 0, p.X + 2, p.Y + 2, DragDropEffects.Copy, DragDropEffects.Copy);
+			Aufrufen(view, "OnDragOver", über);
+			Assert.Equal(DragDropEffects.None, über.Effect);
 
 			D.Bediene(D.OK(0, 2), D.OK(0, 3), D.OK(0, 6));
 			Menü(view, (TreeNode)di, "txt39");
@@ -101,7 +109,7 @@ namespace WatchDogPRO.Tests.Hardware
 			Taste(view, di.Nodes[0], Keys.Control | Keys.C);
 			Assert.Equal("Eingang1", ((Operand)Clipboard.GetDataObject().GetData(Form1.OperandFormat.Name)).Name);
 		}
-	
+
 		/// <summary>F2, Namen eintippen, Enter</summary>
 		static void Umbenennen(HardwareView view, TreeNode knoten, string name)
 		{
@@ -122,7 +130,7 @@ namespace WatchDogPRO.Tests.Hardware
 				foreach (Control c in view.Controls)
 					if (c is TextBox && c.Visible) feld = (TextBox)c;
 			}
-			Assert.True(feld != null, view.Controls.Count + " " + view.LabelEdit + " " + view.IsHandleCreated + " " + view.Visible + " " + view.SelectedNode);
+			Assert.NotNull(feld);
 			return feld;
 		}
 
@@ -258,6 +266,8 @@ namespace WatchDogPRO.Tests.Hardware
 			Assert.Equal("0..5", B(ii.Nodes[0]));
 			Assert.Equal("0..60", B(ui.Nodes[0]));
 			Assert.Equal(new[] { "-1200..1200", "0..1200" }, new[] { B(ci.Nodes[0]), B(ci.Nodes[1]) });
+			((WertItem)ci.Nodes[1]).Reset();
+			Assert.Equal(0m, (decimal)Op(ci.Nodes[1]).Wert);
 			Assert.Equal(2 | 1 << 4 | 2 << 8, Konfig(am)[20]);
 			Assert.Equal(4865, am.GetPA(0)[G2AM4.T2_PA_FAKTOREINGANG1_U]);
 			Assert.Equal(new ushort[] { 1, 5633 }, new[] { am.GetPA(0)[G2AM4.T2_PA_FAKTOREINGANG2_U], am.GetPA(0)[G2AM4.T2_PA_FAKTORAUSGANG_U] });
@@ -386,6 +396,9 @@ namespace WatchDogPRO.Tests.Hardware
 			string vorher = Stand(view);
 
 			Assert.Equal(vorher, Stand(SpeichernUndÖffnen(view)));
+			D.Bediene();
+			Assert.True(Form1.form.projekt.Kompilieren(), string.Join("|", D.Gezeigt));
+			Assert.Equal(0, ((CProjekt)Form1.form.projekt).MakeErrors.Errors);
 		}
 
 		[Fact]

@@ -8,7 +8,7 @@ using EvtaVel.Controls;
 using EvtaVel.CpuComm;
 using HardwareSpace;
 using ProgrammSpace;
-using WatchDogPRO.Tests.CPU;
+using WatchDogPRO.Tests.Cpu;
 using WatchDogPRO.Tests.Editor;
 using WatchDogPRO.Tests.Modell;
 using Xunit;
@@ -149,11 +149,15 @@ namespace WatchDogPRO.Tests.Simulation
 		public void EingabeknöpfeSetzenDieEingängeUndAusgangsknöpfeDieAusgänge()
 		{
 			Op(10, dout.GetOperand(0), di.GetOperand(0), di.GetOperand(1));
+			((TreeNode)di).Expand();
+			((TreeNode)dout).Expand();
 			Modus(Form1.ProgModus.Simulation);
 			InputButton e0 = (InputButton)Knopf(di, 0), e1 = (InputButton)Knopf(di, 1);
 			OutputButton a0 = (OutputButton)Knopf(dout, 0), a1 = (OutputButton)Knopf(dout, 1);
 
+			System.Console.WriteLine("DBG " + e0.Visible + " " + e0.button.Enabled + " " + e0.button.CanSelect + " " + e0.mod + " " + ((TreeNode)di).IsVisible+ " " + ((TreeNode)di.FindWertItem(di.GetOperand(0))).IsVisible);
 			e0.button.PerformClick();
+			System.Console.WriteLine("DBG " + (decimal)di.GetOperand(0).Wert);
 			e1.button.PerformClick();
 			Zyklen(1, 100);
 			Assert.True((bool)a0.Value);
@@ -214,13 +218,13 @@ namespace WatchDogPRO.Tests.Simulation
 			Assert.Equal(0m, Aus(0));
 
 			Modus(Form1.ProgModus.Programieren);
-			MemoryStream datei = new MemoryStream();
-			new SoapFormatter().Serialize(datei, projekt);
-			datei.Position = 0;
-			CProjekt gelesen = (CProjekt)new SoapFormatter().Deserialize(datei);
-			gelesen.Deserialisierung();
-			Form1.form.ProjektAnzeigen(gelesen);
-			Operand ausgang = gelesen.FindModul(dout.GetGrID()).GetOperand(0);
+			string datei = Path.GetTempFileName();
+			using (Stream stream = File.Create(datei))
+				new SoapFormatter().Serialize(stream, projekt);
+			Dialogwaechter.Beantworte(DialogResult.No, DialogResult.No);
+			Form1.form.ProjektÖffnen(datei);
+			File.Delete(datei);
+			Operand ausgang = Form1.form.projekt.FindModul(dout.GetGrID()).GetOperand(0);
 			Assert.True(ausgang.IsForced);
 			Assert.Same(ausgang, ((ForcenControl)ForcenAnsicht.Controls[0]).operand);
 

@@ -28,13 +28,18 @@ namespace EvtaVel
 				Controls[0].Dispose();
 			foreach (Operand operand in forcedList)
 				AddForced(operand);
+			Ziele();
 		}
 
 		/// <summary>
-		/// forct den Operanden: sein ForcenControl gibt den Wert vor, den der Programmzyklus nicht überschreibt
+		/// forct den Operanden (einmal, auch wenn Hardware- und Programmbaum ihn melden): sein ForcenControl gibt
+		/// den Wert vor, den der Programmzyklus nicht überschreibt
 		/// </summary>
 		public void AddForced(Operand operand)
 		{
+			foreach (ForcenControl vorhanden in Controls)
+				if (vorhanden.operand == operand)
+					return;
 			operand.Forcen();
 			ForcenControl control = new ForcenControl(operand);
 			control.Dock = DockStyle.Top;

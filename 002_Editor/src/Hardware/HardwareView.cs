@@ -448,37 +448,8 @@ public class HardwareView : TreeView, IMakeError_Behandlung, ISerializable
 		{
 			e.Effect = DragDropEffects.Copy;
 		}
-		else if(Form1.DragedItem is Operand)
-		{
-			return;
-		}
-		else
-		{
-			Point pt = new Point(e.X, e.Y);
-			
-			//-- in Client-Koordinaten umrechnen --------------------
-			pt = this.PointToClient(pt);
-				
-			//-- unter der Maus liegender Knoten --------------------
-			HardwareItem dest_node = (HardwareItem)this.GetNodeAt(pt);	
-
-			//-- beim Serialisieren des TreeView treten hier NULL-Items auf.
-			if (dest_node != null)
-			{
-				if (dest_node.GetType().IsSubclassOf(typeof(WertItem)) == true)
-				{
-					if (dest_node.IsKompatible((Operand)Form1.DragedItem) == true)
-					{
-						if((e.KeyState & 8) > 0)	// kopieren
-							e.Effect = DragDropEffects.Copy;	
-						else						// verschieben
-							e.Effect = DragDropEffects.Move;	
-					}
-					else
-						e.Effect = DragDropEffects.None;	
-				} // if
-			} // if
-		} // if
+		else	// nur Module lassen sich im Hardwarebaum ablegen
+			e.Effect = DragDropEffects.None;
 	}
 
 	//---------------------------------------------------------------------------------------------

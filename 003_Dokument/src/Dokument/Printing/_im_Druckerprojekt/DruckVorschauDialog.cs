@@ -65,7 +65,7 @@ namespace DruckUtilities
 			// 
 			// DruckVorschauDialog
 			// 
-			this.ClientSize = new System.Drawing.Size(700, 800);
+			this.ClientSize = new System.Drawing.Size(640, 720);
 			this.Controls.Add(this.vorschau);
 			this.Controls.Add(this.toolStrip);
 			this.Name = "DruckVorschauDialog";
@@ -85,11 +85,6 @@ namespace DruckUtilities
 		{
 			get { return vorschau.Dokument; }
 			set { vorschau.Dokument = value; }
-		}
-
-		public DruckVorschauControl Vorschau
-		{
-			get { return vorschau; }
 		}
 
 		private void vorschau_StartSeiteChanged(object sender, System.EventArgs e)

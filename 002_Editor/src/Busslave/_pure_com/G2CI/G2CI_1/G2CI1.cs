@@ -262,7 +262,7 @@ namespace HardwareSpace
 
 				//Scheinleistung:
 				Operand op = (Nodes[1] as AnalogEingang).operand;
-				op.OriginalWertebereich = ((CWertebereich)wb.Clone());
+				op.OriginalWertebereich = new CWertebereich(0.0, bereichStrom, wb.auflösung);
 				op.wertebereich.max = bereichStrom;
 				op.wertebereich.step = ((decimal)op.wertebereich.max - (decimal)op.wertebereich.min) / (decimal)op.wertebereich.auflösung;
 				(Nodes[1] as AnalogEingang).SetRange((CWertebereich)op.wertebereich);
