@@ -358,18 +358,19 @@ namespace WatchDogPRO.Tests.Cpu
 		}
 
 		[Fact]
-		public void SchweigendeCPUWirdAlsKeineVerbindungGemeldetUndDieVerbindungGehtDanachWeiter()
+		public void SchweigendeCPUGibtZeitüberschreitungUndDieVerbindungGehtDanachWeiter()
 		{
 			using (StandIn standIn = new StandIn(""))
 			using (Form1 form = Verbinden())
 			{
+				ushort[] status = new ushort[4];
 				standIn.Anhalten(true);
-				Klick("Run");
-				Assert.Equal(Text("txt10"), Statuszeile);
-				Assert.NotEqual(CommERROR.ERRORs.OK, form.komm.readError.errorState);
+				CommERROR fehler = form.komm.GetCPUArray(FeldTyp.Status, ref status);
+				Assert.Equal(CommERROR.ERRORs.TimeOut, fehler.errorState);
+				Assert.Equal(Text("txt8"), fehler.ToString());
 				standIn.Anhalten(false);
-				Klick("Run");
-				Assert.Equal("Run", Statuszeile);
+				Assert.Equal(CommERROR.ERRORs.OK, form.komm.GetCPUArray(FeldTyp.Status, ref status).errorState);
+				Assert.Equal(2, status[0]);
 				Klick("Trennen");
 			}
 		}

@@ -286,7 +286,7 @@ namespace WatchDogPRO.Tests.Hardware
 			Assert.Equal("0..100", B(ji.Nodes[2]));
 			Assert.Equal(new[] { "-2400..2400", "0..2400", "0..12" }, new[] { B(ci.Nodes[0]), B(ci.Nodes[1]), B(ci.Nodes[5]) });
 		}
-	
+
 		[Fact]
 		public void EingängeLatchenUndModemEinstellen()
 		{
@@ -333,7 +333,7 @@ namespace WatchDogPRO.Tests.Hardware
 			Assert.Equal(1, ein.Nodes.Count);
 			Assert.Equal(new ushort[] { 1, 1 }, new[] { Konfig(fbc)[1], Konfig(fbc)[29] });
 		}
-	
+
 		/// <summary>speichert das Projekt in eine Datei und öffnet sie im Hauptfenster wieder</summary>
 		static HardwareView SpeichernUndÖffnen(HardwareView view, params Action<Form>[] fragen)
 		{

@@ -268,8 +268,8 @@ namespace EvtaVel.CpuComm
                 if (LastCommInfo != null) lastPrio = LastCommInfo.priorität;
                 maxIndex = -1;
                 for (i = 0; i < commInfos.Count; i++)
-                    if (commInfos[i] != null &&
-                        ((CommInfo)commInfos[i]).priorität > maxIndex) maxIndex = i;
+                    if (commInfos[i] != null && (maxIndex < 0 ||
+                        ((CommInfo)commInfos[i]).priorität > ((CommInfo)commInfos[maxIndex]).priorität)) maxIndex = i;
                 if (lastPrio < ((CommInfo)commInfos[maxIndex]).priorität)
                 {
                     ci = (CommInfo)commInfos[maxIndex];
@@ -594,7 +594,7 @@ namespace EvtaVel.CpuComm
                 txPuffer[3] = (byte)(ci.index >> 8);
                 try
                 {
-                    if (!lowComm.SendRecMessage(txPuffer, ci.timeout)) RE = new CommERROR(CommERROR.ERRORs.LowLevel, txPuffer, lowComm.Buffer);
+                    if (!lowComm.SendRecMessage(txPuffer, ci.timeout)) RE = new CommERROR(CommERROR.ERRORs.TimeOut, txPuffer, lowComm.Buffer);
                     else RE = CRC.FehlerPrüfen(lowComm.Buffer, ci.index);
                 }
                 catch (Exception ex)
@@ -623,7 +623,7 @@ namespace EvtaVel.CpuComm
                     ci.index += len;
                     CommError = 0;
 
-                    ci.compinfo.percent = 100 * (ci.index - ci.anfangsindex) / ci.length;
+                    ci.compinfo.percent = 100 * (ci.index - ci.anfangsindex) / Math.Max(ci.length, 1);
                     backgroundWorker.ReportProgress(101, ci);
 
                     CPUgefunden = true;
@@ -670,7 +670,7 @@ namespace EvtaVel.CpuComm
                     {
                         ssr = lowComm.SendRecMessage(txPuffer, ci.timeout);
                     }
-                    if (!ssr) RE = new CommERROR(CommERROR.ERRORs.LowLevel, txPuffer, lowComm.Buffer);
+                    if (!ssr) RE = new CommERROR(CommERROR.ERRORs.TimeOut, txPuffer, lowComm.Buffer);
                     else RE = CRC.FehlerPrüfen(lowComm.Buffer, ci.index);
                 }
                 catch (Exception ex)
@@ -684,7 +684,7 @@ namespace EvtaVel.CpuComm
                     ci.index += CRC.GetDataLength(txPuffer);
                     CommError = 0;
 
-                    ci.compinfo.percent = 100 * (ci.index - ci.anfangsindex) / ci.array.GetLength(0);
+                    ci.compinfo.percent = 100 * (ci.index - ci.anfangsindex) / Math.Max(ci.array.GetLength(0), 1);
                     backgroundWorker.ReportProgress(101, ci);
 
                     CPUgefunden = true;
