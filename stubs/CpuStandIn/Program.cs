@@ -1,6 +1,7 @@
 // Stand-in for the WatchDog PRO CPU (a device), written from the editor's CpuComm code (Komm.cs, TCPIPComm.cs,
 // RS232Comm.cs): listens on 127.0.0.1:<port>, keeps one word array per array code (FeldTyp) and answers each frame
-// with the editor's own frame check (CRC.cs, linked). Run, Stop, Reset, PIN and the hardware scan act on the arrays.
+// with the editor's own frame check (CRC.cs, linked). Run, Stop, Reset, PIN and the hardware scan act on the arrays;
+// --fehler N sets CPU error N (status bit N), the process image holds sample measured values for the CPU values dialog.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1059,7 +1059,7 @@ public class HardwareView : TreeView, IMakeError_Behandlung, ISerializable
 	{
 		foreach (IModul mod in this.Nodes)
 		{
-			if(mod.ID == (GrID & 0x7F) && mod.GetGruppe() != 0 && mod != modul)	// die ID gilt über alle Gruppen (wie in AddToTree und GetBenötigteModule)
+			if(mod.ID == (GrID & 0x7F) && mod.GetGruppe() != 0 && mod != modul)	// die ID gilt über alle Gruppen (wie in AddToTree)
 				return true;
 		}
 

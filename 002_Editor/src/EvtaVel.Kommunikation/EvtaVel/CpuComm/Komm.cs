@@ -553,7 +553,7 @@ namespace EvtaVel.CpuComm
             {
                 while (true)
                 {
-                    if (e.Cancel) return;
+                    if (backgroundWorker.CancellationPending) return;
                     lastJob = GetNextComm(lastJob);
                     if (lastJob == null) Thread.Sleep(1);//damit nicht grundlos CPU-Kapazität aufgebraucht wird
                     if (e.Cancel) return;
