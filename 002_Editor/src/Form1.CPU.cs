@@ -145,8 +145,8 @@ namespace EvtaVel
 
 		private void menuCPUWerte_Click(object sender, EventArgs e)
 		{
-			if (komm.IsOnline() && CPUWerte.InstanceCounter == 0)
-				new CPUWerte(komm, this).Show(this);
+			if (komm.IsOnline())
+				new CPUWerte(komm, this).ShowDialog(this);
 		}
 	}
 }

@@ -251,26 +251,26 @@ namespace WatchDogPRO.Tests.Cpu
 			using (new StandIn(""))
 			using (Form1 form = Verbinden())
 			{
-				Klick("CPU-Werte...");
-				Form werte = null;
-				foreach (Form f in Application.OpenForms) if (f is CPUWerte) werte = f;
-				Assert.Equal(24.0m.ToString("N1") + "V", Wert(werte, "label4a"));
-				Assert.Equal(3.0m.ToString("N2") + "V", Wert(werte, "label5a"));
-				Assert.Equal(0.12m.ToString("N3") + "A", Wert(werte, "label6a"));
-				Assert.Equal(25.0m.ToString("N1") + "°C", Wert(werte, "label8a"));
-				Assert.Equal(3.2m + " ms", Wert(werte, "label17a"));
-				Assert.Equal("5678901234", Wert(werte, "label16a"));
-				Assert.Equal("RemoteStop", Wert(werte, "label1a"));
-				Assert.Equal(Text("txt216"), Wert(werte, "textBox1"));
-				Assert.Equal(Text("txt330"), Wert(werte, "labelMMCFeld").TrimEnd());
-				werte.Close();
+				Dictionary<string, string> werte = new Dictionary<string, string>();
+				using (new Ausfüller(f =>
+				{
+					if (!(f is CPUWerte)) return false;
+					foreach (string name in new[] { "label1a", "label4a", "label5a", "label6a", "label8a", "label17a", "label16a", "textBox1", "labelMMCFeld" })
+						werte[name] = f.Controls.Find(name, true)[0].Text;
+					return false;
+				}))
+					Klick("CPU-Werte...");
+				Assert.Equal("RemoteStop", werte["label1a"]);
+				Assert.Equal(24.0m.ToString("N1") + "V", werte["label4a"]);
+				Assert.Equal(3.0m.ToString("N2") + "V", werte["label5a"]);
+				Assert.Equal(0.12m.ToString("N3") + "A", werte["label6a"]);
+				Assert.Equal(25.0m.ToString("N1") + "°C", werte["label8a"]);
+				Assert.Equal(3.2m + " ms", werte["label17a"]);
+				Assert.Equal("5678901234", werte["label16a"]);
+				Assert.Equal(Text("txt216"), werte["textBox1"]);
+				Assert.Equal(Text("txt330"), werte["labelMMCFeld"].TrimEnd());
 				Klick("Trennen");
 			}
-		}
-
-		static string Wert(Form f, string name)
-		{
-			return f.Controls.Find(name, true)[0].Text;
 		}
 
 		[Fact]

@@ -155,10 +155,7 @@ namespace WatchDogPRO.Tests.Simulation
 			InputButton e0 = (InputButton)Knopf(di, 0), e1 = (InputButton)Knopf(di, 1);
 			OutputButton a0 = (OutputButton)Knopf(dout, 0), a1 = (OutputButton)Knopf(dout, 1);
 
-			for (int i = 0; i < 20; i++) { Application.DoEvents(); System.Threading.Thread.Sleep(20); }
-			System.Console.WriteLine("DBG " + e0.Visible + " " + e0.button.Enabled + " " + e0.button.CanSelect + " " + e0.mod + " " + ((TreeNode)di).IsVisible+ " " + ((TreeNode)di.FindWertItem(di.GetOperand(0))).IsVisible);
 			e0.button.PerformClick();
-			System.Console.WriteLine("DBG " + (decimal)di.GetOperand(0).Wert);
 			e1.button.PerformClick();
 			Zyklen(1, 100);
 			Assert.True((bool)a0.Value);

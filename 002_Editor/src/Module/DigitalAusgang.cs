@@ -105,6 +105,7 @@ namespace HardwareSpace
         void control_Click(object sender, EventArgs e)
         {
             operand.Wert = ((EvtaVel.Controls.OutputButton)control).Value;
+            operand.SetValueToPA();
         }
 
         public override void OnOperandWertGeändert(object sender, WertInfo info)

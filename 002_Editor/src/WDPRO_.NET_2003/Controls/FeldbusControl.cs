@@ -181,7 +181,8 @@ namespace EvtaVel.Controls
 
         protected override void SetBoundsCore(int x, int y, int width, int height, BoundsSpecified specified)
         {
-            Visible = false;
+            if (x != Left || y != Top) // nur beim Verschieben (Mono ruft dies auch beim Einblenden)
+                Visible = false;
             base.SetBoundsCore(x, y, width, height, specified);
             _SetVisibility(mod);
         }
