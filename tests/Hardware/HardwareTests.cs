@@ -22,7 +22,7 @@ namespace WatchDogPRO.Tests.Hardware
 
 		HardwareView Projekt()
 		{
-			Form1 form = Form1.form ?? new Form1();
+			Form1 form = Form1.form == null || Form1.form.IsDisposed ? new Form1() : Form1.form;
 			CProjekt projekt = new CProjekt();
 			form.ProjektAnzeigen(projekt);
 			HardwareView view = projekt.GetHardwareView();

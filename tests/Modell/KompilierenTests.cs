@@ -13,7 +13,7 @@ namespace WatchDogPRO.Tests.Modell
 	{
 		internal static CProjekt NeuesProjekt(out IModul di, out IModul dout)
 		{
-			Form1 form = Form1.form ?? new Form1();
+			Form1 form = Form1.form == null || Form1.form.IsDisposed ? new Form1() : Form1.form;
 			CProjekt projekt = new CProjekt();
 			form.ProjektAnzeigen(projekt);
 			projekt.AddModul(ModulList.GetModul(0x0001, 0));
