@@ -44,7 +44,7 @@ namespace EvtaVel
 			if (!komm.online)
 				statusLabelCPU.Text = res.GetString("txt128");
 			else
-				statusLabelCPU.Text = komm.Status.Aktualisiere(komm).ToString() + komm.Status.ErrorsToString().TrimEnd().Replace("\n", ", ");
+				statusLabelCPU.Text = komm.Status.Aktualisiere(komm).ToString() + (komm.Status.Error ? "      " + komm.Status.GetStatusText().TrimEnd().Replace("\r\n", " ") : "");
 		}
 
 		/// <summary>

@@ -36,7 +36,6 @@ namespace WatchDogPRO.Tests.Simulation
 		public void Dispose()
 		{
 			Modus(Form1.ProgModus.Programieren);
-			projekt.fSimulationSystemTime = true;
 		}
 
 		static void Modus(Form1.ProgModus modus)
@@ -241,8 +240,11 @@ namespace WatchDogPRO.Tests.Simulation
 			Form1.form.Forcen(m);
 			NumericUpDown wert = (NumericUpDown)ForcenAnsicht.Controls[0].Controls.Find("numericUpDownMerker", false)[0];
 			wert.Value = 1;
-			((System.Windows.Forms.Timer)typeof(ForcenControl).GetField("timer2", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ForcenAnsicht.Controls[0])).Stop();
-			typeof(ForcenControl).GetMethod("timer2_Tick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(ForcenAnsicht.Controls[0], new object[] { null, null });
+			for (int i = 0; i < 10; i++)
+			{
+				Application.DoEvents();	// das ForcenControl meldet den Wert nach 50 ms
+				System.Threading.Thread.Sleep(20);
+			}
 			Zyklen(2, 100);
 			Assert.Equal(1m, Aus(0));
 			Assert.Equal(1m, (decimal)m.Wert);

@@ -653,6 +653,7 @@ public class HardwareView : TreeView, IMakeError_Behandlung, ISerializable
 		}
 
 		this.ControlsAktualisieren();
+		this.scrollTimer.Start();	// Mono ordnet die Knoten erst danach neu an
 	}
 	//---------------------------------------------------------------------------------------------
 	protected override void OnAfterExpand(TreeViewEventArgs e)
@@ -664,6 +665,7 @@ public class HardwareView : TreeView, IMakeError_Behandlung, ISerializable
 		}
 
 		this.ControlsAktualisieren();		
+		this.scrollTimer.Start();	// Mono ordnet die Knoten erst danach neu an
 	}
 	//---------------------------------------------------------------------------------------------
 	public void OnBeforeChange(object sender, ItemChangedInfo info)

@@ -55,6 +55,12 @@ namespace EvtaVel.Controls
         {
         }
 
+        // X11 kennt keine Fenster der Breite 0: Mono gäbe dem Platzhalter sonst wieder 150 x 150
+        protected override void SetBoundsCore(int x, int y, int width, int height, BoundsSpecified specified)
+        {
+            base.SetBoundsCore(x, y, Math.Max(width, 1), height, specified);
+        }
+
         public virtual void SetRange(CWertebereich bereich)
         {
             Value = bereich.min;
