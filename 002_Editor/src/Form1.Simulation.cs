@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Forms;
 using EvtaVel.CpuComm;
+using EvtaVel.Dialoge;
 using HardwareSpace;
 using ProgrammSpace;
 
@@ -11,6 +12,7 @@ namespace EvtaVel
 	{
 		private System.Windows.Forms.Timer simulationTimer;
 		private int letzterTick;
+		private ToolStripMenuItem menuItemHaftmerkerReset;
 
 		private void InitializeSimulation()
 		{
@@ -18,6 +20,35 @@ namespace EvtaVel
 			simulationTimer.Interval = 100;
 			simulationTimer.Tick += simulationTimer_Tick;
 			comboBoxItem_Modus.SelectedIndexChanged += comboBoxItem_Modus_SelectedIndexChanged;
+			Einträge(menuProjekt,
+				new ToolStripSeparator(),
+				menuItemHaftmerkerReset = Eintrag("menuItemHaftmerkerReset", "&Haftmerkerwerte zurücksetzen", Keys.None, menuItemHaftmerkerReset_Click),
+				Eintrag("menuItemSimulationszeit", "Simulations&zeit...", Keys.None, menuItemSimulationszeit_Click));
+			// die Simulation sichert die Haftmerkerwerte erst beim Verlassen, daher nur im Programmieren
+			menuProjekt.DropDownOpening += delegate { menuItemHaftmerkerReset.Enabled = progModus == ProgModus.Programieren && projekt.IsHaftmerkerWertInitialisiert; };
+		}
+
+		/// <summary>
+		/// löscht die Haftmerkerwerte, die das Projekt aus der Simulation behalten hat: die nächste beginnt bei 0
+		/// </summary>
+		private void menuItemHaftmerkerReset_Click(object sender, EventArgs e)
+		{
+			projekt.HaftmerkerWerteRESET();
+			((CProjekt)projekt).GeändertSeitCompilation = true;
+		}
+
+		/// <summary>
+		/// die Uhr der Simulation (für Zeitschaltuhren): die des PCs oder ab einem gewählten Zeitpunkt
+		/// </summary>
+		private void menuItemSimulationszeit_Click(object sender, EventArgs e)
+		{
+			using (SimulationszeitDialog dialog = new SimulationszeitDialog(projekt))
+				if (dialog.ShowDialog(this) == DialogResult.OK)
+				{
+					projekt.fSimulationSystemTime = dialog.checkBoxSystemzeit.Checked;
+					projekt.SimulationDateTime = dialog.dateTimePicker.Value;
+					((CProjekt)projekt).GeändertSeitCompilation = true;
+				}
 		}
 
 		/// <summary>

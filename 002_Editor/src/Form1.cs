@@ -100,6 +100,8 @@ namespace EvtaVel
 			}
 			programmAnsichten.Clear();
 			projekt = neu;
+			projekt.progModus = ProgModus.Programieren;	// auch eine in der Simulation gespeicherte Datei: Fenster und Projekt beginnen im Programmieren
+			comboBoxItem_Modus.SelectedItem = ProgModus.Programieren;
 			projekt.Initialisiere(ref forcenView);
 			hardwareAnsicht.SetView(projekt.GetHardwareView());
 			foreach (IProgrammTeil ipt in projekt.GetIProgrammTeilList())

@@ -6,10 +6,12 @@ using System.Windows.Forms;
 using EvtaVel;
 using EvtaVel.Controls;
 using EvtaVel.CpuComm;
+using EvtaVel.Dialoge;
 using HardwareSpace;
 using ProgrammSpace;
 using WatchDogPRO.Tests.Cpu;
 using WatchDogPRO.Tests.Editor;
+using WatchDogPRO.Tests.Hardware;
 using WatchDogPRO.Tests.Modell;
 using Xunit;
 
@@ -102,6 +104,15 @@ namespace WatchDogPRO.Tests.Simulation
 		static ModControl Knopf(IModul modul, int k)
 		{
 			return modul.FindWertItem(modul.GetOperand(k)).control;
+		}
+
+		/// <summary>ein Eintrag des Projekt-Menüs, nach dem Öffnen des Menüs</summary>
+		static ToolStripMenuItem ProjektMenü(string name)
+		{
+			ToolStripMenuItem menü = (ToolStripMenuItem)Form1.form.MainMenuStrip.Items[3];
+			menü.ShowDropDown();
+			menü.HideDropDown();
+			return (ToolStripMenuItem)menü.DropDownItems[name];
 		}
 
 		static ForcenViewContent ForcenAnsicht
@@ -274,6 +285,50 @@ namespace WatchDogPRO.Tests.Simulation
 		}
 
 		[Fact]
+		public void HaftmerkerwerteLassenSichZurücksetzen()
+		{
+			Merker haft = M();
+			haft.Haftmerker = true;
+			Op(18, haft, di.GetOperand(0));
+			Assert.False(ProjektMenü("menuItemHaftmerkerReset").Enabled);
+			Modus(Form1.ProgModus.Simulation);
+			Ein(0, true);
+			Zyklen(2, 100);
+			Modus(Form1.ProgModus.Programieren);
+
+			ToolStripMenuItem reset = ProjektMenü("menuItemHaftmerkerReset");
+			Assert.True(reset.Enabled);
+			reset.PerformClick();
+			Assert.False(projekt.IsHaftmerkerWertInitialisiert);
+			Modus(Form1.ProgModus.Simulation);
+			Ein(0, true);
+			Zyklen(1, 100);
+			Assert.Equal(1m, (decimal)haft.Wert);
+		}
+
+		[Fact]
+		public void InDerSimulationGespeichertesProjektSimuliertNachDemÖffnen()
+		{
+			Op(10, dout.GetOperand(0), di.GetOperand(0), di.GetOperand(1));
+			Modus(Form1.ProgModus.Simulation);
+			string datei = Path.GetTempFileName();
+			using (Stream stream = File.Create(datei))
+				new SoapFormatter().Serialize(stream, projekt);
+			Modus(Form1.ProgModus.Programieren);
+			Dialogwaechter.Beantworte(DialogResult.No, DialogResult.No);
+			Form1.form.ProjektÖffnen(datei);
+			File.Delete(datei);
+			Assert.Equal(Form1.ProgModus.Programieren, Form1.form.projekt.progModus);
+
+			Modus(Form1.ProgModus.Simulation);
+			IModul e = Form1.form.projekt.FindModul(di.GetGrID()), a = Form1.form.projekt.FindModul(dout.GetGrID());
+			e.GetOperand(0).SetWert((GFloat)true);
+			e.GetOperand(1).SetWert((GFloat)true);
+			Zyklen(1, 100);
+			Assert.Equal(1m, (decimal)a.GetOperand(0).Wert);
+		}
+
+		[Fact]
 		public void ZeitrelaisZeigtInDerSimulationSeineRestzeit()
 		{
 			IOperator relais = Op(22, dout.GetOperand(0), new Konstante((GFloat)0.5m), di.GetOperand(0));
@@ -371,22 +426,28 @@ namespace WatchDogPRO.Tests.Simulation
 			uhr.Zeit.Stunde = 12;
 			uhr.Zeit.Minute = 0;
 			uhr.Zeit.Sekunde = 0;
-			projekt.fSimulationSystemTime = false;
-			projekt.SimulationDateTime = new System.DateTime(2024, 5, 1, 11, 59, 59, 800);
+			Dialoghand.Bediene(f =>
+			{
+				((SimulationszeitDialog)f).checkBoxSystemzeit.Checked = false;
+				((SimulationszeitDialog)f).dateTimePicker.Value = new System.DateTime(2024, 5, 1, 11, 59, 59);
+				Dialoghand.Knopf(f, "OK").PerformClick();
+			});
+			ProjektMenü("menuItemSimulationszeit").PerformClick();
+			Dialoghand.Ende();
 			Modus(Form1.ProgModus.Simulation);
 
 			Ein(0, true);
-			Zyklen(1, 100);
+			Zyklen(9, 100);
 			Assert.Equal(0m, Aus(0));
 			Zyklen(1, 100);
 			Assert.Equal(1m, Aus(0));
 			Zyklen(10, 100);
 			Assert.Equal(0m, Aus(0));
-			Assert.Equal(1.2m, (decimal)zeit.Wert);
+			Assert.Equal(2m, (decimal)zeit.Wert);
 
 			Ein(0, false);
 			Zyklen(2, 100);
-			Assert.Equal(1.2m, (decimal)zeit.Wert);
+			Assert.Equal(2m, (decimal)zeit.Wert);
 			Ein(1, true);
 			Zyklen(1, 100);
 			Assert.Equal(0m, (decimal)zeit.Wert);
