@@ -22,7 +22,7 @@ namespace EvtaVel
 			comboBoxItem_Modus.SelectedIndexChanged += comboBoxItem_Modus_SelectedIndexChanged;
 			Einträge(menuProjekt,
 				new ToolStripSeparator(),
-				menuItemHaftmerkerReset = Eintrag("menuItemHaftmerkerReset", "&Haftmerkerwerte zurücksetzen", Keys.None, menuItemHaftmerkerReset_Click),
+				menuItemHaftmerkerReset = Eintrag("menuItemHaftmerkerReset", "Haftmerkerwerte zu&rücksetzen", Keys.None, menuItemHaftmerkerReset_Click),
 				Eintrag("menuItemSimulationszeit", "Simulations&zeit...", Keys.None, menuItemSimulationszeit_Click));
 			// die Simulation sichert die Haftmerkerwerte erst beim Verlassen, daher nur im Programmieren
 			menuProjekt.DropDownOpening += delegate { menuItemHaftmerkerReset.Enabled = progModus == ProgModus.Programieren && projekt.IsHaftmerkerWertInitialisiert; };
