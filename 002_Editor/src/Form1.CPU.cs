@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Windows.Forms;
+using EvtaVel.Controls;
 using EvtaVel.CpuComm;
 using EvtaVel.Dialoge;
 using HardwareSpace;
@@ -72,6 +74,31 @@ namespace EvtaVel
 			if (!komm.online)
 				MessageBox.Show(this, res.GetString("txt10") + " (" + optionen.Port + ")" + fehler, res.GetString("Error"), MessageBoxButtons.OK, MessageBoxIcon.Error);
 			CPUStatusAnzeigen();
+		}
+
+		/// <summary>
+		/// Online: schreibt die geforcten Ein-/Ausgänge und Merker als ForceArray in die CPU: Anzahl, dann je Operand
+		/// das Ziel (PA-Wort PAIndex + 2 * WertIndex bzw. 0x10000 | Merkerindex) und der Wert, je 2 Worte Low zuerst
+		/// </summary>
+		public void ForcenSenden()
+		{
+			if (progModus != ProgModus.Online)
+				return;
+			List<ushort> feld = new List<ushort>();
+			feld.Add(0);
+			foreach (ForcenControl control in forcenView.Controls)
+			{
+				HardwareOperand hardware = control.operand as HardwareOperand;
+				if (hardware != null)
+					feld.AddRange(Helpers.ToWordArray((uint)(hardware.modul.PAIndex + 2 * hardware.WertIndex), false));
+				else if (control.operand is Merker)
+					feld.AddRange(Helpers.ToWordArray((uint)(0x10000 | control.operand.WertIndex), false));
+				else
+					continue;
+				feld.AddRange(Helpers.ToWordArray(control.Value.ToStdFloat(), false));
+				feld[0]++;
+			}
+			komm.SetCPUArray(CPUKommunikation.FeldTyp.ForceArray, feld.ToArray(), -1);
 		}
 
 		private void menuTrennen_Click(object sender, EventArgs e)

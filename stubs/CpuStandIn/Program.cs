@@ -2,6 +2,10 @@
 // RS232Comm.cs): listens on 127.0.0.1:<port>, keeps one word array per array code (FeldTyp) and answers each frame
 // with the editor's own frame check (CRC.cs, linked). Run, Stop, Reset, PIN and the hardware scan act on the arrays;
 // --fehler N sets CPU error N (status bit N), the process image holds sample measured values for the CPU values dialog.
+// ForceArray (code 10), as the editor writes it in Online mode: word 0 = number of entries, then per forced operand
+// 4 words: target (32 bit, low word first: an input/output as its PA word PAIndex + 2 * WertIndex, a merker as
+// 0x10000 | merker index) and value (standard float, low word first). The stand-in keeps the array and reports the
+// forced values in the PA and merkers it is read from.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -12,7 +16,7 @@ using EvtaVel.CpuComm;
 static class CpuStandIn
 {
 	// Array codes (CPUKommunikation.FeldTyp)
-	const int PINCode = 1, CPUBefehl = 2, DatumZeit = 3, Merker = 6, PA = 7, FehlerInfo = 9, PAModule = 15, Status = 17, SerienNr = 23;
+	const int PINCode = 1, CPUBefehl = 2, DatumZeit = 3, Merker = 6, PA = 7, FehlerInfo = 9, ForceArray = 10, PAModule = 15, Status = 17, SerienNr = 23;
 	const int MAX_DATA_WORDS = 24;
 
 	static Dictionary<int, ushort[]> felder = new Dictionary<int, ushort[]>();
@@ -143,6 +147,13 @@ static class CpuStandIn
 			if (index == 0) Console.WriteLine("Feld " + typ + " wird geschrieben");
 			if (typ == CPUBefehl) Befehl(f[0]);
 			if (typ == PINCode) PIN(f[0]);
+			if (typ == ForceArray && index + n >= 1 + 4 * f[0])
+			{
+				string text = "Forcewerte:";
+				for (int e = 1; e < 1 + 4 * f[0]; e += 4)
+					text += " " + (f[e + 1] == 0 ? "PA-Wort " : "Merker ") + f[e] + " = 0x" + (f[e + 3] << 16 | f[e + 2]).ToString("X8");
+				Console.WriteLine(text);
+			}
 			return tx;
 		}
 		if (DateTime.Now >= scanEnde)
@@ -163,7 +174,20 @@ static class CpuStandIn
 			d[2] = (ushort)t.Hour;
 			d[3] = (ushort)(t.Minute << 8 | t.Second);
 		}
-		ushort[] w = Feld(typ, index + MAX_DATA_WORDS);
+		ushort[] w = (ushort[])Feld(typ, index + MAX_DATA_WORDS).Clone();
+		// geforcte Werte überdecken PA und Merker
+		ushort[] force = Feld(ForceArray, 1);
+		force = Feld(ForceArray, 1 + 4 * force[0]);
+		for (int e = 1; e < 1 + 4 * force[0]; e += 4)
+		{
+			int wort = force[e + 1] == 0 ? force[e] : 2 * force[e];
+			if (typ == (force[e + 1] == 0 ? PA : Merker))
+			{
+				if (w.Length < wort + 2) Array.Resize(ref w, wort + 2);
+				w[wort] = force[e + 2];
+				w[wort + 1] = force[e + 3];
+			}
+		}
 		for (int i = 0; i < MAX_DATA_WORDS; i++)
 		{
 			tx[4 + 2 * i] = (byte)w[index + i];

@@ -8,6 +8,7 @@ using System.Threading;
 using System.Windows.Forms;
 using Be.Windows.Forms;
 using EvtaVel;
+using EvtaVel.Controls;
 using EvtaVel.CpuComm;
 using EvtaVel.Dialoge;
 using HardwareSpace;
@@ -224,6 +225,29 @@ namespace WatchDogPRO.Tests.Cpu
 		{
 			knopf.PerformClick();
 			return true;
+		}
+
+		[Fact]
+		public void ForcenImOnlineModusSchreibtDasForceArrayDerCPU()
+		{
+			using (new StandIn(""))
+			using (Form1 form = Verbinden())
+			{
+				IModul cpu;
+				IModul dout = Projekt(out cpu).FindModul(0x0401);
+				form.Show();
+				form.comboBoxItem_Modus.SelectedItem = Form1.ProgModus.Online;
+				dout.GetOperand(0).GetOperandContextMenu().MenuItems[0].PerformClick();
+				ForcenControl forcen = (ForcenControl)((Control)Feld(form, "forcenView")).Controls[0];
+				((Button)forcen.Controls.Find("button1", false)[0]).PerformClick();
+				// 1 Eintrag: PA-Wort des Ausgangs (PAIndex + 2 * WertIndex 0), Wert 1,0 als Standardfloat
+				Assert.Equal(new ushort[] { 1, dout.PAIndex, 0, 0xFC00, 0x2710 }, AusDerCPU(FeldTyp.ForceArray, 0, 5));
+
+				forcen.ContextMenu.MenuItems[0].PerformClick();
+				Assert.Equal(0, AusDerCPU(FeldTyp.ForceArray, 0, 1)[0]);
+				form.comboBoxItem_Modus.SelectedItem = Form1.ProgModus.Programieren;
+				Klick("Trennen");
+			}
 		}
 
 		[Fact]

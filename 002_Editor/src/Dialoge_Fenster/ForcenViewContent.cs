@@ -44,6 +44,7 @@ namespace EvtaVel
 			ForcenControl control = new ForcenControl(operand);
 			control.Dock = DockStyle.Top;
 			control.OnValueChanged += WertÜbernehmen;
+			control.OnValueChanged += delegate { Form1.form.ForcenSenden(); };
 			Controls.Add(control);
 			Ziele();
 		}
@@ -63,6 +64,7 @@ namespace EvtaVel
 					Abarbeitung.Geforct.Add(0x10000 | control.operand.WertIndex);
 				WertÜbernehmen(control);
 			}
+			Form1.form.ForcenSenden();
 		}
 
 		private void WertÜbernehmen(object sender)
