@@ -13,6 +13,8 @@ namespace EvtaVel
 	public partial class Form1
 	{
 		private ToolStripStatusLabel statusLabelCPU;
+		private ToolStripStatusLabel statusLabelÜbertragung;
+		private ToolStripProgressBar progressBarÜbertragung;
 
 		private void InitializeCPU()
 		{
@@ -34,6 +36,10 @@ namespace EvtaVel
 				new ToolStripMenuItem("Test-&Array...", null, delegate { if (komm.IsOnline()) new TestDialog(komm).ShowDialog(this); }) });
 			statusLabelCPU = new ToolStripStatusLabel(res.GetString("txt128"));
 			statusStrip1.Items.Add(statusLabelCPU);
+			statusLabelÜbertragung = new ToolStripStatusLabel();
+			progressBarÜbertragung = new ToolStripProgressBar();
+			statusLabelÜbertragung.Visible = progressBarÜbertragung.Visible = false;
+			statusStrip1.Items.AddRange(new ToolStripItem[] { statusLabelÜbertragung, progressBarÜbertragung });
 			FormClosed += delegate { komm.Close(); };
 		}
 
@@ -47,6 +53,18 @@ namespace EvtaVel
 				statusLabelCPU.Text = res.GetString("txt128");
 			else
 				statusLabelCPU.Text = komm.Status.Aktualisiere(komm).ToString() + (komm.Status.Error ? "      " + komm.Status.GetStatusText().TrimEnd().Replace("\r\n", " ") : "");
+		}
+
+		/// <summary>
+		/// Fortschritt einer Übertragung in der Statuszeile (Feld und Balken), bis sie fertig ist (101 %)
+		/// </summary>
+		private void komm_PercentCompleted(object sender, CPUKommunikation.CompletedInfo info)
+		{
+			if (info.ausgabe == CPUKommunikation.CompletedInfo.Ausgabe.Still)
+				return;
+			statusLabelÜbertragung.Visible = progressBarÜbertragung.Visible = info.percent <= 100;
+			statusLabelÜbertragung.Text = info.ausgabe == CPUKommunikation.CompletedInfo.Ausgabe.Alles ? CPUKommunikation.GetString(info.feldTyp) + " " + info.ZusatzText : "";
+			progressBarÜbertragung.Value = Math.Min(info.percent, 100);
 		}
 
 		/// <summary>
@@ -64,6 +82,7 @@ namespace EvtaVel
 				try
 				{
 					komm = new CPUKommunikation(optionen.Verbindung, optionen.Port);
+					komm.PercentCompleted += komm_PercentCompleted;
 				}
 				catch (Exception ex)
 				{
