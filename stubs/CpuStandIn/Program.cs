@@ -204,8 +204,8 @@ static class CpuStandIn
 		Console.WriteLine("Befehl " + befehl);
 		switch (befehl)
 		{
-			case 1: status[0] |= 1; break;
-			case 2: status[0] &= 0xFFFE; break;
+			case 1: status[0] |= 5; break;	// Run und Schalter auf Run (CPUStatus: Schalter = Bit 1..2)
+			case 2: status[0] &= 0xFFFA; break;
 			case 4:
 				// Neustart: Fehler, Fehlerinfo und Merker gelöscht
 				status[0] &= 0x00E7;
