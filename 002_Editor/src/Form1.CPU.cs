@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Windows.Forms;
+using EvtaVel.Controls;
 using EvtaVel.CpuComm;
 using EvtaVel.Dialoge;
 using HardwareSpace;
@@ -11,6 +13,8 @@ namespace EvtaVel
 	public partial class Form1
 	{
 		private ToolStripStatusLabel statusLabelCPU;
+		private ToolStripStatusLabel statusLabelÜbertragung;
+		private ToolStripProgressBar progressBarÜbertragung;
 
 		private void InitializeCPU()
 		{
@@ -32,6 +36,10 @@ namespace EvtaVel
 				new ToolStripMenuItem("Test-&Array...", null, delegate { if (komm.IsOnline()) new TestDialog(komm).ShowDialog(this); }) });
 			statusLabelCPU = new ToolStripStatusLabel(res.GetString("txt128"));
 			statusStrip1.Items.Add(statusLabelCPU);
+			statusLabelÜbertragung = new ToolStripStatusLabel();
+			progressBarÜbertragung = new ToolStripProgressBar();
+			statusLabelÜbertragung.Visible = progressBarÜbertragung.Visible = false;
+			statusStrip1.Items.AddRange(new ToolStripItem[] { statusLabelÜbertragung, progressBarÜbertragung });
 			FormClosed += delegate { komm.Close(); };
 		}
 
@@ -45,6 +53,18 @@ namespace EvtaVel
 				statusLabelCPU.Text = res.GetString("txt128");
 			else
 				statusLabelCPU.Text = komm.Status.Aktualisiere(komm).ToString() + (komm.Status.Error ? "      " + komm.Status.GetStatusText().TrimEnd().Replace("\r\n", " ") : "");
+		}
+
+		/// <summary>
+		/// Fortschritt einer Übertragung in der Statuszeile (Feld und Balken), bis sie fertig ist (101 %)
+		/// </summary>
+		private void komm_PercentCompleted(object sender, CPUKommunikation.CompletedInfo info)
+		{
+			if (info.ausgabe == CPUKommunikation.CompletedInfo.Ausgabe.Still)
+				return;
+			statusLabelÜbertragung.Visible = progressBarÜbertragung.Visible = info.percent <= 100;
+			statusLabelÜbertragung.Text = info.ausgabe == CPUKommunikation.CompletedInfo.Ausgabe.Alles ? CPUKommunikation.GetString(info.feldTyp) + " " + info.ZusatzText : "";
+			progressBarÜbertragung.Value = Math.Min(info.percent, 100);
 		}
 
 		/// <summary>
@@ -62,6 +82,7 @@ namespace EvtaVel
 				try
 				{
 					komm = new CPUKommunikation(optionen.Verbindung, optionen.Port);
+					komm.PercentCompleted += komm_PercentCompleted;
 				}
 				catch (Exception ex)
 				{
@@ -72,6 +93,31 @@ namespace EvtaVel
 			if (!komm.online)
 				MessageBox.Show(this, res.GetString("txt10") + " (" + optionen.Port + ")" + fehler, res.GetString("Error"), MessageBoxButtons.OK, MessageBoxIcon.Error);
 			CPUStatusAnzeigen();
+		}
+
+		/// <summary>
+		/// Online: schreibt die geforcten Ein-/Ausgänge und Merker als ForceArray in die CPU: Anzahl, dann je Operand
+		/// das Ziel (PA-Wort PAIndex + 2 * WertIndex bzw. 0x10000 | Merkerindex) und der Wert, je 2 Worte Low zuerst
+		/// </summary>
+		public void ForcenSenden()
+		{
+			if (progModus != ProgModus.Online)
+				return;
+			List<ushort> feld = new List<ushort>();
+			feld.Add(0);
+			foreach (ForcenControl control in forcenView.Controls)
+			{
+				HardwareOperand hardware = control.operand as HardwareOperand;
+				if (hardware != null)
+					feld.AddRange(Helpers.ToWordArray((uint)(hardware.modul.PAIndex + 2 * hardware.WertIndex), false));
+				else if (control.operand is Merker)
+					feld.AddRange(Helpers.ToWordArray((uint)(0x10000 | control.operand.WertIndex), false));
+				else
+					continue;
+				feld.AddRange(Helpers.ToWordArray(control.Value.ToStdFloat(), false));
+				feld[0]++;
+			}
+			komm.SetCPUArray(CPUKommunikation.FeldTyp.ForceArray, feld.ToArray(), -1);
 		}
 
 		private void menuTrennen_Click(object sender, EventArgs e)
