@@ -73,6 +73,7 @@ namespace EvtaVel
 			progModus = modus;
 			fSimulationLauft = modus == ProgModus.Simulation;
 			fWatch = modus == ProgModus.Online && komm.online;
+			ForcenSenden();	// schon geforcte Operanden gelten auch in der CPU
 			letzterTick = Environment.TickCount;
 			simulationTimer.Enabled = modus != ProgModus.Programieren;
 		}

@@ -1,10 +1,25 @@
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
 using EvtaVel;
 using Xunit;
+using Xunit.Sdk;
 
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
+// alle Tests in einem Thread, der wie im Programm (Application.Run) die Rückrufe der CPU-Kommunikation bekommt
+[assembly: CollectionBehavior(DisableTestParallelization = true, MaxParallelThreads = 1)]
+[assembly: WatchDogPRO.Tests.Editor.Fensterthread]
 
 namespace WatchDogPRO.Tests.Editor
 {
+	public class FensterthreadAttribute : BeforeAfterTestAttribute
+	{
+		public override void Before(MethodInfo methodUnderTest)
+		{
+			if (!(SynchronizationContext.Current is WindowsFormsSynchronizationContext))
+				SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+		}
+	}
+
 	public class HauptfensterTests
 	{
 		[Fact]

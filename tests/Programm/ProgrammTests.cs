@@ -17,10 +17,8 @@ namespace WatchDogPRO.Tests.Programm
 	/// Ein Programm aus dem Hauptfenster schreiben: Projekt, Ansichten, Bearbeiten, Macros, Syntaxcheck, Eigenschaften;
 	/// dazu die Regeln, auf denen sie stehen (Macroaufruf, Sprung, While, Rückgängig).
 	/// </summary>
-	public class ProgrammTests : IDisposable
+	public class ProgrammTests
 	{
-		// der Dialogbediener der Hardwaretests antwortet sonst mit auf dieselben Dialoge
-		readonly System.Windows.Forms.Timer hardwareHand = (System.Windows.Forms.Timer)typeof(Hardware.Dialoghand).GetField("timer", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
 		readonly Form1 form;
 		readonly CProjekt projekt;
 		readonly IModul di, dout;
@@ -32,12 +30,6 @@ namespace WatchDogPRO.Tests.Programm
 			form = Form1.form;
 			form.Show();
 			projekt = KompilierenTests.NeuesProjekt(out di, out dout);
-			if (hardwareHand != null) hardwareHand.Stop();
-		}
-
-		public void Dispose()
-		{
-			if (hardwareHand != null) hardwareHand.Start();
 		}
 
 		ProgrammView Haupt
