@@ -76,7 +76,7 @@ namespace EvtaVel
 				menuItemRückgängig = Eintrag("menuItemRückgängig", "&Rückgängig", Keys.Control | Keys.Z, menuItemRückgängig_Click),
 				menuItemWiederholen = Eintrag("menuItemWiederholen", "&Wiederholen", Keys.Control | Keys.Y, menuItemWiederholen_Click),
 				new ToolStripSeparator(),
-				Eintrag("menuItemAusschneiden", "&Ausschneiden", "Strg+X", delegate { if (projekt.KopierenInZwischenablage()) projekt.MarkiertesLöschen(); }),
+				Eintrag("menuItemAusschneiden", "&Ausschneiden", "Strg+X", delegate { if (projekt.KopierenInZwischenablage()) ((CProjekt)projekt).MarkiertesLöschen(false); }),
 				Eintrag("menuItemKopieren", "&Kopieren", "Strg+C", delegate { projekt.KopierenInZwischenablage(); }),
 				Eintrag("menuItemEinfügen", "&Einfügen", "Strg+V", delegate { projekt.EinfügenAusZwischenablage(); }),
 				Eintrag("menuItemLöschen", "&Löschen", "Entf", delegate { projekt.MarkiertesLöschen(); }));
@@ -135,6 +135,7 @@ namespace EvtaVel
 
 		private void Projekt_Geändert(object sender, bool wert)
 		{
+			warningsAnsicht.FromList(projekt.MakeErrors);	// ohne die Meldungen gelöschter Elemente
 			if (wert)
 				TitelAnzeigen(true);
 		}

@@ -129,6 +129,15 @@ namespace WatchDogPRO.Tests.Rohdaten
 		}
 
 		[Fact]
+		public void AuslesenMeldetEinZuKurzesOriginalUndNimmtDieKopie()
+		{
+			File.WriteAllBytes(Datei("KOPF.bin"), new byte[100]);
+			Karte karte = Karte.Auslesen(ordner);
+			Assert.Equal(4, karte._Karte.IndexZähler);
+			Assert.Contains("Warnung: Die Datei KOPF.bin im Ordner " + ordner + " ist 100 Bytes lang statt 512 Bytes.", karte.Report.Einträge);
+		}
+
+		[Fact]
 		public void AuswertenErkenntEineSeitDemAuslesenGeänderteKarte()
 		{
 			Karte karte = Karte.Auslesen(ordner);

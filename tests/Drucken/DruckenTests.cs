@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.Drawing.Imaging;
 using System.Drawing.Printing;
 using System.IO;
@@ -95,6 +96,50 @@ namespace WatchDogPRO.Tests.Drucken
 			File.Delete(pdf);
 			Assert.Equal(2, Regex.Matches(inhalt, @"/Type\s*/Page[^s]").Count);
 			Assert.Equal(2, Seiten().Length);
+		}
+
+		// ein Drucker, der die Seiten auf Bilder in der Größe zeichnet, die ihm das Dokument angibt
+		class Blatt : PrintController
+		{
+			public Bitmap Bild;
+			public override Graphics OnStartPage(PrintDocument document, PrintPageEventArgs e)
+			{
+				Bild = new Bitmap(e.PageBounds.Width, e.PageBounds.Height);
+				Graphics g = Graphics.FromImage(Bild);
+				g.Clear(Color.White);
+				return g;
+			}
+		}
+
+		[Fact]
+		public void QuerformatReichtInVorschauUndDruckBisZumRechtenRand()
+		{
+			Projekt();
+			Menü("menuItemSeitenansicht");
+			PrintDocument dokument = Form1.form.drucker.Dokument;
+			PrintController alt = dokument.PrintController;
+			dokument.DefaultPageSettings.Landscape = true;
+			try
+			{
+				foreach (PrintController drucker in new PrintController[] { new PreviewPrintController(), new Blatt() })
+				{
+					dokument.PrintController = drucker;
+					dokument.Print();
+					Bitmap seite = drucker is Blatt ? ((Blatt)drucker).Bild : (Bitmap)((PreviewPrintController)drucker).GetPreviewPageInfo().Last().Image;
+					Assert.True(seite.Width > seite.Height);
+					// der Rahmen der Seite steht am rechten Rand
+					int x = seite.Width - 1;
+					while (x > 0 && seite.GetPixel(x, seite.Height / 2).R > 200)
+						x--;
+					Assert.InRange(x, seite.Width - dokument.DefaultPageSettings.Margins.Right - 3, seite.Width - dokument.DefaultPageSettings.Margins.Right + 3);
+				}
+				Assert.True(dokument.DefaultPageSettings.Landscape);
+			}
+			finally
+			{
+				dokument.PrintController = alt;
+				dokument.DefaultPageSettings.Landscape = false;
+			}
 		}
 
 		[Fact]

@@ -107,6 +107,10 @@ namespace WatchDogPRO.Tests.Programm
 		{
 			Op(Haupt, null, 10, dout.GetOperand(0), di.GetOperand(0), di.GetOperand(1));
 			Assert.EndsWith(" *", form.Text);
+			Dialogwaechter.Beantworte(DialogResult.Yes);
+			Klick("menuItemNeu");	// Sichern: ja, doch Speichern unter abgebrochen: das Projekt bleibt
+			Assert.Equal(2, Dialogwaechter.Gezeigt.Count);
+			Assert.Same(projekt, form.projekt);
 			string datei = Path.GetTempFileName();
 			projekt.Datei = datei;
 			Klick("menuItemSpeichern");
@@ -149,7 +153,7 @@ namespace WatchDogPRO.Tests.Programm
 			Assert.True(form.imageList1.Images.Count >= 100);
 
 			ListView module = (ListView)Feld<ModuleViewContent>("moduleAnsicht").Controls[0];
-			Assert.Equal(ModulList.DefinierteModule.Length + 1, module.Items.Count);
+			Assert.Equal(ModulList.DefinierteModule.Length, module.Items.Count);
 			int[] art = (int[])module.Items[3].Tag;
 			Form1.DragedItem = ModulList.GetModul(art[0], art[1]);
 			typeof(HardwareView).GetMethod("OnDragDrop", BindingFlags.NonPublic | BindingFlags.Instance)

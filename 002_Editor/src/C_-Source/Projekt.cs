@@ -1671,7 +1671,7 @@ namespace EvtaVel
 				switch(qres) 
 				{
 					case DialogResult.Yes:
-						Save(Form1.form.saveFileDialog1);
+						if (!Save(Form1.form.saveFileDialog1)) return false;
 						break;
 					case DialogResult.Cancel:
 						return false;
@@ -1852,6 +1852,11 @@ namespace EvtaVel
 		
 		public void MarkiertesLöschen()
 		{
+			MarkiertesLöschen(true);
+		}
+
+		public void MarkiertesLöschen(bool fFragen)
+		{
 			if(progModus != Form1.ProgModus.Programieren)
 			{
 				return;
@@ -1862,7 +1867,7 @@ namespace EvtaVel
 			}
 			else 
 			{
-				GetFocusedProgrammView().MarkiertesLöschen();
+				((ProgrammView)GetFocusedProgrammView()).MarkiertesLöschen(fFragen);
 			}
 		}
 

@@ -14,8 +14,7 @@ namespace EvtaVel
 		public ModuleViewContent()
 		{
 			foreach (int gruppe in ModulList.DefinierteModule)
-				Eintrag(gruppe << 8, 0);
-			Eintrag(0, 0x200);
+				Eintrag(gruppe << 8, gruppe == 0 ? 0x200 : 0); // als CPU nur die CCEasy; die alte kommt nur aus alten Dateien
 			liste.Dock = DockStyle.Fill;
 			liste.View = View.List;
 			liste.MultiSelect = false;

@@ -99,7 +99,7 @@ namespace ProgrammSpace
 				return false;
 			if (projekt != null && projekt.IsMerkerNameVergeben(name, this, !LokalerMerker))
 			{
-				MessageBox.Show(Form1.form, Form1.res.GetString("txt32").Replace("\\n", "\n"), Form1.res.GetString("Error"), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+				MessageBox.Show(Form1.form, string.Format(Form1.res.GetString("txt286").Replace("\\n", "\n"), name), Form1.res.GetString("Error"), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
 				return false;
 			}
 			OnBeforeChange(new ItemChangedInfo(ItemChangedInfo.Art.Changed));

@@ -152,6 +152,8 @@ namespace DruckUtilities
 				else
 				{
 					defaultdokumentpapersize = dokument.DefaultPageSettings.PaperSize;
+					if (dokument.DefaultPageSettings.Landscape)	//das Bild der Seite liegt quer
+						defaultdokumentpapersize = new Printing.PaperSize(defaultdokumentpapersize.PaperName, defaultdokumentpapersize.Height, defaultdokumentpapersize.Width);
 					Printing.PrintController c = dokument.PrintController;
 
 					//Nachher muss der ursprüngliche PrintController wieder gesetzt sein.

@@ -12,6 +12,7 @@ namespace DruckUtilities.ProjektDrucker
 		private class DruckDokument : DruckUtilities.DruckDokument
 		{
 			private Drucker drucker;
+			private Printing.PageSettings querSeite;
 
 			public DruckDokument(Drucker d) { drucker = d; }
 
@@ -19,6 +20,22 @@ namespace DruckUtilities.ProjektDrucker
 			{
 				base.OnBeginPrint(e);
 				e.Cancel = !drucker.BeginDruck();
+				//Mono tauscht im Querformat PageBounds und das Bild der Vorschau nicht, und CUPS dreht die Folgeseiten: dort wird quer liegendes Papier im Hochformat bedruckt
+				if (!e.Cancel && DefaultPageSettings.Landscape && System.Type.GetType("Mono.Runtime") != null)
+				{
+					querSeite = DefaultPageSettings;
+					DefaultPageSettings = (Printing.PageSettings)querSeite.Clone();
+					DefaultPageSettings.PaperSize = new Printing.PaperSize(querSeite.PaperSize.PaperName, querSeite.PaperSize.Height, querSeite.PaperSize.Width);
+					DefaultPageSettings.Landscape = false;
+				}
+			}
+
+			protected override void OnEndPrint(System.Drawing.Printing.PrintEventArgs e)
+			{
+				if (querSeite != null)
+					DefaultPageSettings = querSeite;
+				querSeite = null;
+				base.OnEndPrint(e);
 			}
 
 			protected override void OnPrintPage(System.Drawing.Printing.PrintPageEventArgs e)

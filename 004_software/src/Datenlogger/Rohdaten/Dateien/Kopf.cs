@@ -7,7 +7,7 @@ namespace EvtaVel.Datenlogger.Rohdaten.Dateien
     /// </remarks>
     internal class Kopf : Datei
     {
-        public Kopf(string ordner, bool original) : base(ordner, GetName(original))
+        public Kopf(string ordner, bool original) : base(ordner, GetName(original), EvtaVel.Datenlogger.Rohdaten.Sektoren.Sektor.länge)
         {
         }
 
