@@ -31,15 +31,21 @@ namespace WatchDogPRO.Tests.Drucken
 			((ToolStripMenuItem)Form1.form.MainMenuStrip.Items[0]).DropDownItems[name].PerformClick();
 		}
 
-		// Die Seiten, wie sie die Seitenansicht vom Dokument des Hauptfensters bekommt, als PNG-Text
-		static string[] Seiten()
+		// druckt das Dokument des Hauptfensters über den Controller; danach gilt wieder der des Dokuments
+		static void Drucke(PrintController drucker)
 		{
 			PrintDocument dokument = Form1.form.drucker.Dokument;
 			PrintController alt = dokument.PrintController;
+			dokument.PrintController = drucker;
+			try { dokument.Print(); }
+			finally { dokument.PrintController = alt; }
+		}
+
+		// Die Seiten, wie sie die Seitenansicht vom Dokument des Hauptfensters bekommt, als PNG-Text
+		static string[] Seiten()
+		{
 			PreviewPrintController vorschau = new PreviewPrintController();
-			dokument.PrintController = vorschau;
-			dokument.Print();
-			dokument.PrintController = alt;
+			Drucke(vorschau);
 			return vorschau.GetPreviewPageInfo().Select(seite =>
 			{
 				MemoryStream png = new MemoryStream();
@@ -117,14 +123,12 @@ namespace WatchDogPRO.Tests.Drucken
 			Projekt();
 			Menü("menuItemSeitenansicht");
 			PrintDocument dokument = Form1.form.drucker.Dokument;
-			PrintController alt = dokument.PrintController;
 			dokument.DefaultPageSettings.Landscape = true;
 			try
 			{
 				foreach (PrintController drucker in new PrintController[] { new PreviewPrintController(), new Blatt() })
 				{
-					dokument.PrintController = drucker;
-					dokument.Print();
+					Drucke(drucker);
 					Bitmap seite = drucker is Blatt ? ((Blatt)drucker).Bild : (Bitmap)((PreviewPrintController)drucker).GetPreviewPageInfo().Last().Image;
 					Assert.True(seite.Width > seite.Height);
 					// der Rahmen der Seite steht am rechten Rand
@@ -137,7 +141,6 @@ namespace WatchDogPRO.Tests.Drucken
 			}
 			finally
 			{
-				dokument.PrintController = alt;
 				dokument.DefaultPageSettings.Landscape = false;
 			}
 		}
