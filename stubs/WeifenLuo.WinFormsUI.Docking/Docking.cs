@@ -99,6 +99,14 @@ namespace WeifenLuo.WinFormsUI.Docking
 
 		public void Show(DockPanel dockPanel, DockState dockState)
 		{
+			if (DockPanel == dockPanel && DockState == dockState && Parent != null)
+			{
+				// schon an seinem Platz: nur zeigen, als Dokument seine Seite wählen
+				TabPage seite = Parent as TabPage;
+				if (seite != null) ((TabControl)seite.Parent).SelectedTab = seite;
+				Visible = true;
+				return;
+			}
 			DockPanel = dockPanel;
 			DockState = dockState;
 			dockPanel.Platzieren(this, dockState);

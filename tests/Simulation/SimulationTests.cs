@@ -265,6 +265,20 @@ namespace WatchDogPRO.Tests.Simulation
 		}
 
 		[Fact]
+		public void AnalogerForcewertLiegtMitZahlenfeldUndEinheitImAngedocktenFenster()
+		{
+			IModul ui = ModulList.GetModul(0x0B04, 0);
+			projekt.AddModul(ui);
+			Modus(Form1.ProgModus.Simulation);
+			Zyklen(1, 100);	// der Wert aus dem Prozessabbild behält seine Einheit
+			Form1.form.Forcen(ui.GetOperand(0));
+			Control zahl = ForcenAnsicht.Controls[0].Controls.Find("numericUpDownAnalog", false)[0];
+			Assert.True(zahl.Visible);
+			Assert.InRange(zahl.Right, 1, ForcenAnsicht.ClientSize.Width);
+			Assert.Equal("V", ForcenAnsicht.Controls[0].Controls.Find("labelEinheit", true)[0].Text);
+		}
+
+		[Fact]
 		public void HaftmerkerBehaltenIhrenWertÜberDenNeustartDerSimulation()
 		{
 			Merker haft = M(), normal = M();

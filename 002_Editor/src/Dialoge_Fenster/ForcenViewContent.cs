@@ -46,7 +46,15 @@ namespace EvtaVel
 			control.OnValueChanged += WertÜbernehmen;
 			control.OnValueChanged += delegate { Form1.form.ForcenSenden(); };
 			Controls.Add(control);
+			control.SetWidth(ClientSize.Width);
 			Ziele();
+		}
+
+		protected override void OnResize(System.EventArgs e)
+		{
+			base.OnResize(e);
+			foreach (ForcenControl control in Controls)
+				control.SetWidth(ClientSize.Width);
 		}
 
 		/// <summary>

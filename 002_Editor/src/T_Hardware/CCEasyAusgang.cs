@@ -131,11 +131,11 @@
   				this._MinIn = dialog.MinIn;
   				this._MaxIn = dialog.MaxIn;
   				IsSkaliert = dialog.eingangsbereich != dialog.bereich;
+  				this.eingangsWertebereich = dialog.eingangsbereich;
   				SetRange(dialog.bereich);
   				
   				operand.OnChanged(new ItemChangedInfo(ItemChangedInfo.Art.Changed));
   				OnChanged(new ItemChangedInfo(ItemChangedInfo.Art.Changed));
-  				this.eingangsWertebereich = dialog.eingangsbereich;
   			}
   		}
   		

@@ -133,7 +133,7 @@ namespace ProgrammSpace
         {
             if (IsForced && GetProgModus() == Form1.ProgModus.Online && IsInput)
                 return;
-            base.SetWert((GFloat)Abarbeitung.GetHardwareValue(modul.PAIndex, WertIndex));
+            base.SetWert(new GFloat(Abarbeitung.GetHardwareValue(modul.PAIndex, WertIndex), Wert.Einheit));
         }
         /// <summary>
         /// Sets the value with a Gain and Offset applied 
@@ -144,7 +144,7 @@ namespace ProgrammSpace
         {
             if (IsForced && GetProgModus() == Form1.ProgModus.Online)
                 return;
-            GFloat data=(GFloat)Abarbeitung.T0GetDCAusgang(min.ToStdFloat(), max.ToStdFloat(), modul.PAIndex, WertIndex);
+            GFloat data=new GFloat(Abarbeitung.T0GetDCAusgang(min.ToStdFloat(), max.ToStdFloat(), modul.PAIndex, WertIndex), Wert.Einheit);
             base.SetWert(data);
         }
         /// <summary>
