@@ -513,7 +513,7 @@ namespace EvtaVel
 			IProgrammTeil iPartZumVertiefen = FindMacro(macroAufrufZumVertiefen.Name);
 			if (iPartZumVertiefen == null)
 			{
-				return null;
+				return new List<MacroAufruf>();
 			}
 
             List<MacroAufruf> tempMAufrufListe = iPartZumVertiefen.GetMacroAufrufList(null);
@@ -1030,7 +1030,7 @@ namespace EvtaVel
 
 			this.hardwareView.Changed += new ItemChangeEvntHandler(this.SetGeändert);
 			this.hardwareView.BeforeChange += new ItemChangeEvntHandler(this.OnBeforeChange);
-			Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Tele Automation\ProgEnv", true);
+			Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Tele Automation\ProgEnv", false);
 			if (key != null)
 			{
 				this.eigenschaften.Bearbeiter = (string)key.GetValue("RegisteredUser", "");
@@ -1604,6 +1604,7 @@ namespace EvtaVel
 			if(_TempIPT == null) 
 			{
 				_TempIPT = MakeCProgramm();
+				if(_TempIPT == null) return 0;
 			}
 			return _TempIPT.GetOperatorCount(fNurFunktionen);
 		}
@@ -1618,6 +1619,7 @@ namespace EvtaVel
 			if(_TempIPT == null) 
 			{
 				_TempIPT = MakeCProgramm();
+				if(_TempIPT == null) return null;
 			}
 			return _TempIPT.GetOperator(index, fNurFunktionen);
 		}
@@ -1724,6 +1726,8 @@ namespace EvtaVel
 			else
 			{
 				this._IsBeimKompilieren = true;
+				try
+				{
 				MakeErrors.Clear();
 				prozessAbbild = hardwareView.GetPA();
 				modulKonfig = hardwareView.GetModulKonfig();
@@ -1735,7 +1739,7 @@ namespace EvtaVel
 					{
 						DateTime referenzDatum = new DateTime(2000, 1, 1, 0, 0, 0);
 						this.ApplikationsDatumUhrzeit = DateTime.Now.Ticks;
-						this.ApplikationsKennung = (uint)((this.ApplikationsDatumUhrzeit - referenzDatum.Ticks) / 1e6);
+						this.ApplikationsKennung = unchecked((uint)((this.ApplikationsDatumUhrzeit - referenzDatum.Ticks) / 1000000L));
 					}
 					programm = Make(out _TempIPT, cpu);
 					konstanten = GetKonstanten();
@@ -1769,6 +1773,11 @@ namespace EvtaVel
 
 				dlTexte = new ushort[datenloggerTexte.Length];
 				Array.Copy(datenloggerTexte, dlTexte, datenloggerTexte.Length);
+				}
+				finally
+				{
+					this._IsBeimKompilieren = false;
+				}
 			}
 			this._IsBeimKompilieren = false;
 			return (MakeErrors.Errors == 0);
