@@ -131,7 +131,7 @@ namespace ProgrammSpace
       foreach (TreeNode node in Nodes)
       {
         ushort [] cache = ((IOperator) node).Make ();
-        if (index+cache.Length >Programm.Length)
+        if (index+cache.Length+3 >Programm.Length) // 3 Worte Programmende müssen noch Platz haben
         {
             string msg = EvtaVel.Form1.res.GetString("txt313").Replace("\\n","\n");
             this.projekt.AddError(
@@ -334,8 +334,8 @@ namespace ProgrammSpace
         }
         else
         {
-          FloatHaftmerker.AddRange(Haftmerker.GetRange(cpu.GetNrBitHaftMerker () -1,- diff));
-          Haftmerker.RemoveRange(cpu.GetNrBitHaftMerker () -1,-diff);
+          FloatHaftmerker.AddRange(Haftmerker.GetRange(cpu.GetNrBitHaftMerker (),- diff));
+          Haftmerker.RemoveRange(cpu.GetNrBitHaftMerker (),-diff);
         }
       }
       if ( Diff <0)
