@@ -292,7 +292,7 @@ namespace EvtaVel.CpuComm
                 int maxDataPorDataBlock = -1;
                 if (typ == FeldTyp.Merker) maxDataPorDataBlock = (MAX_DATA_WORDS);
 
-                commInfos.Add(new CommInfo(typ, anfangsindex, length, timeout,
+                lock (commInfos) commInfos.Add(new CommInfo(typ, anfangsindex, length, timeout,
                     callBack, ausgabeMode, priorität, maxDataPorDataBlock));
                 return true;
             }
@@ -309,7 +309,7 @@ namespace EvtaVel.CpuComm
 
                 CommInfo t = new CommInfo(typ, anfangsindex, length, timeout,
                     null, ausgabeMode, priorität, maxDataPorDataBlock);
-                commInfos.Add(t); return t;
+                lock (commInfos) commInfos.Add(t); return t;
             }
             else
                 return null;
@@ -320,7 +320,7 @@ namespace EvtaVel.CpuComm
         {
             if ((commInfos.Count < MAX_JOBS) && !IsWorkingOn(typ) && !KommunikationGesperrt)
             {
-                commInfos.Add(new CommInfo(typ, array, anfangsindex, length, timeout,
+                lock (commInfos) commInfos.Add(new CommInfo(typ, array, anfangsindex, length, timeout,
                     callBack, ausgabeMode, priorität));
                 return true;
             }
@@ -334,7 +334,7 @@ namespace EvtaVel.CpuComm
             {
                 CommInfo ci = new CommInfo(typ, array, anfangsindex, length, timeout,
                     null, ausgabeMode, priorität);
-                commInfos.Add(ci);
+                lock (commInfos) commInfos.Add(ci);
                 return ci;
             }
             else
@@ -343,14 +343,14 @@ namespace EvtaVel.CpuComm
         public void DoJobs(ArrayList jobs, CPUKommCallBackJobs callBack,
             CompletedInfo.Ausgabe ausgabeMode, int priorität)
         {
-            commInfos.Add(new CommInfo(jobs, callBack, ausgabeMode, priorität));
+            lock (commInfos) commInfos.Add(new CommInfo(jobs, callBack, ausgabeMode, priorität));
         }
 
         public bool IsWorkingOn(FeldTyp typ)
         {
             try
             {
-                foreach (CommInfo ci in commInfos)
+                lock (commInfos) foreach (CommInfo ci in commInfos)
                     if (typ == ci.typ) return true;
             }
             catch { }
@@ -510,6 +510,7 @@ namespace EvtaVel.CpuComm
                 }
                 else
                 {
+                    if (resultat == null) resultat = new CommERROR(CommERROR.ERRORs.Bussy);
                     CommInfos.Remove(this);
                     fDone = true;
                     try
@@ -549,9 +550,9 @@ namespace EvtaVel.CpuComm
             CommInfo lastJob = null;
             //sicherheitshalber in try-catch gesetzt, weil beim Clientinterface 
             // de.CommInfo gelöscht wird und somit Fehler auslöst
-            try
+            while (true)
             {
-                while (true)
+                try
                 {
                     if (backgroundWorker.CancellationPending) return;
                     lastJob = GetNextComm(lastJob);
@@ -571,14 +572,15 @@ namespace EvtaVel.CpuComm
                         if (lastJob.resultat != null)
                         {
                             readError = lastJob.resultat;
-                            lastJob.Beenden(commInfos, backgroundWorker);
+                            lock (commInfos) lastJob.Beenden(commInfos, backgroundWorker);
                             lastJob = null;
                         }
                     }
                 }
-            }
-            catch
-            {
+                catch
+                {
+                    lastJob = null;
+                }
             }
         }
         private void KommThreadProcRead(ref CommInfo ci)
