@@ -219,9 +219,9 @@ namespace HardwareSpace
                 {
                     t = 0;
                     fNBu = Abarbeitung.StdMUL(Abarbeitung.GAMMAFaktorToStdFloat((Int16)buf[i + 1]), fNom);
-                    foreach (UInt16 value in Messbereiche)
+                    foreach (UInt16 value in Koefizienten)
                     {
-                        fNomiv = Abarbeitung.GAMMAFaktorToStdFloat((Int16)value);
+                        fNomiv = Abarbeitung.StdMUL(Abarbeitung.GAMMAFaktorToStdFloat((Int16)value), fNom);
                         if (fNomiv == fNBu)
                         {
                             found = true;
