@@ -61,7 +61,7 @@ namespace EvtaVel
 			hilfeText = new RichTextBox { Dock = DockStyle.Fill, ReadOnly = true };
 			hilfeFenster = new Form { FormBorderStyle = FormBorderStyle.SizableToolWindow, ShowInTaskbar = false, Size = new Size(380, 320), Owner = this };
 			hilfeFenster.Controls.Add(hilfeText);
-			hilfeFenster.FormClosing += delegate(object s, FormClosingEventArgs e) { e.Cancel = true; hilfeFenster.Hide(); };
+			hilfeFenster.FormClosing += delegate(object s, FormClosingEventArgs e) { if (e.CloseReason == CloseReason.UserClosing) { e.Cancel = true; hilfeFenster.Hide(); } };
 			macroSaveDialog = new SaveFileDialog { Filter = "WatchDog PRO Makro (*.wdm)|*.wdm" };
 
 			Einträge(menuDatei,
