@@ -343,9 +343,9 @@ namespace HardwareSpace
 				{
 					normBereich = 0;
 					uint iMB = Abarbeitung.StdMUL(Abarbeitung.GAMMAFaktorToStdFloat((short)PA[i + 1]), iN);
-					foreach (ushort wert in Messbereiche)
+					foreach (ushort wert in Koefizienten)
 					{
-						uint iMBc = Abarbeitung.GAMMAFaktorToStdFloat((short)wert);
+						uint iMBc = Abarbeitung.StdMUL(Abarbeitung.GAMMAFaktorToStdFloat((short)wert), iN);
 						if (iMBc == iMB)
 						{
 							found = true;
