@@ -370,6 +370,15 @@ public class HardwareView : TreeView, IMakeError_Behandlung, ISerializable
 		{
 			pa = modul.GetPA(akkonfigpos);
 
+			//--- Überlauf? -------------------------
+			if (PA.Length < (akpapos + pa.Length))
+			{
+				this.projekt.AddError(new CMakeError(Form1.res.GetString("txt312"),
+					true, this, modul, null));
+				break;
+			}
+			//---------------------------------------
+
 			pa.CopyTo(PA, akpapos);
 
 			//--- rel. Adr. des vorigen Objektes eintragen (Modul or _G.Item) -----------
