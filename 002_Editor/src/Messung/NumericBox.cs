@@ -110,7 +110,7 @@ namespace EvtaVel.Controls
             decimal b = Limit(d).Value;   // hier sind die Grenzen fest gelegt
             if (b != _Value)
             {
-                _Value = d;  // auch man eine beliebige Zahl ausserhalb, übergeben wird. Sonst gehen die Änderungen bien Grenzen verloren
+                _Value = b;  // der begrenzte Wert wird gespeichert, auch wenn eine beliebige Zahl ausserhalb übergeben wird
                 if (ValueChanged != null)
                     ValueChanged(this, new EventArgs());
             }
