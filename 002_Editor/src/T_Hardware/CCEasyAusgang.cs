@@ -276,32 +276,34 @@
               for (int i = 0; i < _decimals; i++)
                   Genauigkeit *= 10;
               
-              //Wertebereich CCEasy -> Wertebereich Gerät
-              CWertebereich Wertebereich = new CWertebereich(bereich_min, bereich_max, 100 * Genauigkeit); 
+              //Eingangsbereich: so schreibt ihn CPU_CCEasy.GetModulKonfig in die Konfiguration
+              this.eingangsWertebereich = new CWertebereich(bereich_min, bereich_max, 100 * Genauigkeit); 
               
-  			this._MinOut = Wertebereich.min.ToInt() * 100;
-  			this._MaxOut = Wertebereich.max.ToInt() * 100;
-  				
-              
-  			// Skalierungsflag überprüfen
-              this.IsSkaliert = Wertebereich != this.operand.OriginalWertebereich;
-  
-              //Wertebereich aktualisieren 
-              SetRange(Wertebereich);
+  			this._MinIn = (decimal)this.eingangsWertebereich.min;
+  			this._MaxIn = (decimal)this.eingangsWertebereich.max;
               
               dlTextIndex += 125*(this.operand.WertIndex - 20);
   			
-  			// Minimaler Eingang
-              int eingang = (((int)(dlText[dlTextIndex + 28] & 127) << 8 | (int)dlText[dlTextIndex + 27])*10000 + ((int)dlText[dlTextIndex + 26] << 8 | (int)dlText[dlTextIndex + 25]));
+  			// Minimaler Ausgang
+              int ausgang = (((int)(dlText[dlTextIndex + 28] & 127) << 8 | (int)dlText[dlTextIndex + 27])*10000 + ((int)dlText[dlTextIndex + 26] << 8 | (int)dlText[dlTextIndex + 25]));
               if ((dlText[dlTextIndex + 28] & 128) != 0)
-              	eingang = -eingang;
-  			_MinIn = CCEasyHelpers.Int32ToDecimal(eingang, 2); 
+              	ausgang = -ausgang;
+  			_MinOut = ausgang; 
               
-              // Maximaler Eingang
-              eingang = ((((int)dlText[dlTextIndex + 32] & 127) << 8 | (int)dlText[dlTextIndex + 31])*10000 + ((int)dlText[dlTextIndex + 30] << 8 | (int)dlText[dlTextIndex + 29]));
+              // Maximaler Ausgang
+              ausgang = ((((int)dlText[dlTextIndex + 32] & 127) << 8 | (int)dlText[dlTextIndex + 31])*10000 + ((int)dlText[dlTextIndex + 30] << 8 | (int)dlText[dlTextIndex + 29]));
               if ((dlText[dlTextIndex + 32] & 128) != 0)
-              	eingang = -eingang;
-              _MaxIn = CCEasyHelpers.Int32ToDecimal(eingang, 2); 
+              	ausgang = -ausgang;
+              _MaxOut = ausgang; 
+              
+              //Wertebereich CCEasy -> Wertebereich Gerät
+              CWertebereich Wertebereich = new CWertebereich(CCEasyHelpers.Int32ToDecimal(_MinOut, 2), CCEasyHelpers.Int32ToDecimal(_MaxOut, 2), 100 * Genauigkeit);
+  
+  			// Skalierungsflag überprüfen
+              this.IsSkaliert = this.eingangsWertebereich != Wertebereich;
+  
+              //Wertebereich aktualisieren 
+              SetRange(Wertebereich);
               	
               //Hardwarename -> Name fuer das Programm (Operand.Name)
               char[] ch = new char[9];
@@ -309,10 +311,10 @@
               IOName = Helpers.ToString(ch);
               
               // Wenn der Name aber leer, dann Standardname (Text) verwenden...
-              if (IOName == "")
+              if (operand.Name == "")
               	IOName = this.Text;
               
-              this.SetText(IOName);
+              this.SetText(operand.Name);
               
               //Einheit
               Helpers.ArraySubset(dlText, dlTextIndex + 15, 9).CopyTo(ch, 0);
