@@ -296,10 +296,10 @@
               IOName = Helpers.ToString(ch);
               
               // Wenn der Name aber leer, dann Standardname (Text) verwenden...
-              if (IOName == "")
+              if (operand.Name == "")
               	IOName = this.Text;
               
-              this.SetText(IOName);
+              this.SetText(operand.Name);
               
               //Einheit
               Helpers.ArraySubset(dlText, dlTextIndex + 15, 9).CopyTo(ch, 0);
