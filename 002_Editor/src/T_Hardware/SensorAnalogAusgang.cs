@@ -112,7 +112,7 @@
   		public override uint GetSkalierungKoefizient()
   		{
               // Wenn der Ausgangsbereich nicht skaliert ist, kann der Koefizient auf 0 zurückgesetzt werden
-              if (this.eingangsWertebereich == this.operand.OriginalWertebereich) return 0;
+              if (this.eingangsWertebereich == this.operand.OriginalWertebereich && this.AusgangsbereichIndex == 0) return 0;
   			
               return ((ausgangsWertebereich.max - ausgangsWertebereich.min) / (eingangsWertebereich.max - eingangsWertebereich.min)).ToStdFloat();
   		}
