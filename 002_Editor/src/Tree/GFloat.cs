@@ -333,7 +333,13 @@ namespace ProgrammSpace
 
 		public int ToInt ()
 		{
-			return (int)((decimal)this);
+			decimal d = (decimal)this;
+			// bei überlauf den grenzwert liefern
+			if (d > int.MaxValue)
+				return int.MaxValue;
+			if (d < int.MinValue)
+				return int.MinValue;
+			return (int)d;
 		}
 
 		public override string ToString()
