@@ -112,7 +112,7 @@ namespace EvtaVel.Controls
                     numbox.Value = dval;
                     if (bar.Visible)
                     {
-                        decimal step = host.operand.wertebereich.step;
+                        decimal step = host.operand.wertebereich != null ? host.operand.wertebereich.step : 0;
                         if (step == 0) step = 1;
                         int pos;
 
