@@ -444,6 +444,8 @@ namespace HardwareSpace
                         f = _AddInput(i);
                     else
                         f = (FeldbusItem)NodeIn.Nodes[i];
+                    if (f == null)
+                        return false;
                     f.ADI = (ushort)adi;
                     f.variablenTyp = (FeldbusItem.VariablenTypen)variablenTyp;
 
@@ -461,6 +463,8 @@ namespace HardwareSpace
                         f = _AddOutput(i);
                     else
                         f = (FeldbusItem)NodeOut.Nodes[(int)(i - MaxItemsProKlase)];
+                    if (f == null)
+                        return false;
                     f.ADI = (ushort)adi;
                     f.variablenTyp = (FeldbusItem.VariablenTypen)variablenTyp;
                 }
