@@ -333,7 +333,12 @@ namespace ProgrammSpace
 			{
 				Operand o = m_aufrufe[0].GetMacroParameterList()[_Index - 1];
 				while (o != null && o.art == Operand.Art.MacroEingang)
-					o = o.Translate();
+				{
+					Operand t = o.Translate();
+					if (object.ReferenceEquals(t, o))
+						break;
+					o = t;
+				}
 				return o;
 			}
 			catch
