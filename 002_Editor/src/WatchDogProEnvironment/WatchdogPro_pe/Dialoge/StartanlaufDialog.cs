@@ -186,7 +186,7 @@ namespace EvtaVel.Dialoge
 			menuItemRange.Visible = fWertebereichVariabel;
 			this.fWertebereichVariabel = fWertebereichVariabel;
 			//Falls kein vorhandener Bereich, dann auf 0 bis 100 setzen
-			if (fWertebereichVariabel && (wertebereich.max == (GFloat)decimal.MaxValue) || (wertebereich.min == (GFloat)decimal.MinValue))
+			if (fWertebereichVariabel && ((wertebereich.max == (GFloat)decimal.MaxValue) || (wertebereich.min == (GFloat)decimal.MinValue)))
 			{
 				wertebereich.min = (GFloat)0;
 				wertebereich.max = (GFloat)100;
@@ -1110,6 +1110,7 @@ namespace EvtaVel.Dialoge
 				}
 				SetMin(Helpers.Limit((decimal)wertebereich.min, (decimal)wertebereich.max, min - minTol), ref Min[n], ref Max[n], n);
 				SetMax(Helpers.Limit((decimal)wertebereich.min, (decimal)wertebereich.max, max + maxTol), ref Min[n], ref Max[n], n);
+				SetMin(Helpers.Limit((decimal)wertebereich.min, (decimal)wertebereich.max, min - minTol), ref Min[n], ref Max[n], n);
 			}
 			x = bars[bars.Length-1].Points[0].X;
 			decimal mn, mx;
@@ -1124,6 +1125,7 @@ namespace EvtaVel.Dialoge
 			}
 			SetMin(Helpers.Limit((decimal)wertebereich.min, (decimal)wertebereich.max, mn - minTol), ref Min[bars.Length-1], ref Max[bars.Length-1], bars.Length-1);
 			SetMax(Helpers.Limit((decimal)wertebereich.min, (decimal)wertebereich.max, mx + maxTol), ref Min[bars.Length-1], ref Max[bars.Length-1], bars.Length-1);
+			SetMin(Helpers.Limit((decimal)wertebereich.min, (decimal)wertebereich.max, mn - minTol), ref Min[bars.Length-1], ref Max[bars.Length-1], bars.Length-1);
             
 			//X-Wert neu zurueck
 			bars[bars.Length-1].Points[0].X = x;
@@ -1412,6 +1414,7 @@ namespace EvtaVel.Dialoge
 					SetMin(oldMin[i], ref Min[i], ref Max[i], i);
 					SetMax(oldMax[i], ref Min[i], ref Max[i], i);
 
+					if (i != comboBoxWert.SelectedIndex) continue;
 					this.numericUpDownMax.Value = oldMax[i];
 					this.numericUpDownMin.Value = oldMin[i];
 				}
