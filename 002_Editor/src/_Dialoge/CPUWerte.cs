@@ -782,7 +782,7 @@ namespace EvtaVel.Dialoge
                     ((bfr[28] & 0x0010) == 0) &&
                     ((bfr[29] & 0x2000) == 0))
                 {
-                    long size = bfr[31] * bfr[32] * 512;
+                    long size = (long)bfr[31] * bfr[32] * 512;
                     label9a.Text = ((float)size / (1024f * 1024f)).ToString("N1") + " MB";
                     if ((bfr[29] & 0x0100) != 0)
                     {
