@@ -86,6 +86,15 @@ namespace DruckUtilities.ProjektDrucker
 
 		public void Clear()
 		{
+			foreach (DruckAuftrag a in liste)
+			{
+				a._Drucker = null;
+				a._Übergeordneter = null;
+				a._Voriger = null;
+				a._Nächster = null;
+			}
+			if (auftrag != null)
+				auftrag._Untergeordneter = null;
 			liste.Clear();
 		}
 
