@@ -276,7 +276,17 @@ namespace EvtaVel.Datenlogger.Rohdaten
                     Fortschritt.Abbrechen = Abbrechen;
                 }
 
-                Funktion();
+                try
+                {
+                    Funktion();
+                }
+                catch (KarteBehandelnAbbrechenAusnahme)
+                {
+                    if (!Abbruch)
+                    {
+                        throw;
+                    }
+                }
 
                 if (this.fortschritt != null)
                 {
