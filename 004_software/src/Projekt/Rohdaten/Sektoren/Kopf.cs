@@ -32,7 +32,7 @@ namespace EvtaVel.Datenlogger.Rohdaten.Sektoren
 			hauptindex = karte.Hauptindex;
 			datum = karte.Datum != null ? (UInt32)karte.Datum : 0;
 			indexzähler = karte.IndexZähler;
-			datumwochentag = (Byte)karte.Datum.Wochentag;
+			datumwochentag = karte.Datum != null ? (Byte)karte.Datum.Wochentag : (Byte)0;
 			kartebefehlssatz = karte.Befehlssatz;
 			kartetyp = karte.Typ;
 			anzahldatendateien = karte.AnzahlDatenDateien;
