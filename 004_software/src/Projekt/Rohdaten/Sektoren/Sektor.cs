@@ -30,6 +30,7 @@ namespace EvtaVel.Datenlogger.Rohdaten.Sektoren
 			{
 				this.datei = datei;
 				this.nummer = nummer;
+				this.datei.Sektor = this.nummer;
 
 				BinaryReader br = new BinaryReader( datei.Stream );
 				bytearray = br.ReadBytes( länge );
