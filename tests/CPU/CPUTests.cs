@@ -388,6 +388,13 @@ namespace WatchDogPRO.Tests.Cpu
 			using (Form1 form = Verbinden())
 			{
 				ushort[] status = new ushort[4];
+				// Trennen, während ein Aufruf auf die schweigende CPU wartet, gibt ihm einen Fehler zurück
+				standIn.Anhalten(true);
+				SynchronizationContext.Current.Post(delegate { Klick("Trennen"); }, null);
+				Assert.NotEqual(CommERROR.ERRORs.OK, form.komm.GetCPUArray(FeldTyp.Status, ref status).errorState);
+				standIn.Anhalten(false);
+				Klick("Verbinden");
+
 				standIn.Anhalten(true);
 				CommERROR fehler = form.komm.GetCPUArray(FeldTyp.Status, ref status);
 				Assert.Equal(CommERROR.ERRORs.TimeOut, fehler.errorState);
