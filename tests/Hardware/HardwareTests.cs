@@ -221,6 +221,14 @@ namespace WatchDogPRO.Tests.Hardware
 			Assert.Equal(new ushort[] { 0, 0, 0xFE00, 0x1388, 2 }, new[] { k[43], k[44], k[45], k[46], k[93] });
 			Assert.Equal("0..16", B(ein));
 			Assert.Equal(5, ein.ImageIndex);
+
+			// aus der CPU gelesen hat der skalierte Ausgang wieder seine Bereiche
+			ushort[] pa, konfig, programm, dlTexte;
+			uint[] konstanten;
+			Assert.True(Form1.form.projekt.Kompilieren(out pa, out konfig, out programm, out konstanten, out dlTexte));
+			int konfigIndex = 0;
+			IModul gelesen = ModulList.GetModul(0x0001, 0x200, konfig, ref konfigIndex, dlTexte);
+			Assert.Equal(aus.ToolTipText, gelesen.Nodes[9].Nodes[11].ToolTipText);
 		}
 
 		[Fact]
