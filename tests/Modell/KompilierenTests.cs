@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Runtime.Serialization.Formatters.Soap;
+using System.Threading;
 using EvtaVel;
 using HardwareSpace;
 using ProgrammSpace;
@@ -51,6 +52,13 @@ namespace WatchDogPRO.Tests.Modell
 			Assert.Equal((ushort)Operand.Art.DigitalEingang | 1 << 5, programm[8]);
 			int länge = 2 + 3 * 3 + Abarbeitung.GetNrEmptyWords(10);
 			Assert.Equal(new ushort[3], new[] { programm[länge], programm[länge + 1], programm[länge + 2] });
+
+			// die geänderte Übersetzung bekommt eine neue Applikationskennung für den Datenlogger (Worte 0 und 1)
+			ushort[] vorher = { dlTexte[0], dlTexte[1] };
+			Thread.Sleep(200);
+			Und(projekt, di, dout);
+			Assert.True(projekt.Kompilieren(out pa, out konfig, out programm, out konstanten, out dlTexte));
+			Assert.NotEqual(vorher, new[] { dlTexte[0], dlTexte[1] });
 		}
 
 		[Fact]
