@@ -263,13 +263,13 @@
   	 		* Bereich des CC-Ausgangs lesen
   	 		*/
   			int index = konfigIndex + 4*(this.operand.WertIndex - 30);
-  			uint bereich_min = Helpers.ToUInt32(konfig[index + 43 + 1], konfig[index + 43]);
-  			uint bereich_max = Helpers.ToUInt32(konfig[index + 43 + 3], konfig[index + 43 + 2]);
+  			uint bereich_min = Helpers.ToUInt32(konfig[index + CPU_CCEasy.T0_MK_CCEASYAUSG_SKALIERUNGEN + 1], konfig[index + CPU_CCEasy.T0_MK_CCEASYAUSG_SKALIERUNGEN]);
+  			uint bereich_max = Helpers.ToUInt32(konfig[index + CPU_CCEasy.T0_MK_CCEASYAUSG_SKALIERUNGEN + 3], konfig[index + CPU_CCEasy.T0_MK_CCEASYAUSG_SKALIERUNGEN + 2]);
   			
   			/*
   			 * Dezimalstellen lesen
   			 */
-  			_decimals = konfig[konfigIndex + this.operand.WertIndex - 30 + 43 + 50];
+  			_decimals = konfig[konfigIndex + this.operand.WertIndex - 30 + CPU_CCEasy.T0_MK_CCEASYAUSG_DECIMALS];
   			
               //Genauigkeit
               uint Genauigkeit = 1;

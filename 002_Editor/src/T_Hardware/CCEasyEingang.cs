@@ -252,13 +252,13 @@
   	 		* Bereich des CC-Eingangs lesen
   	 		*/
   			int index = konfigIndex + 4*(this.operand.WertIndex - 20);
-  			uint bereich_min = Helpers.ToUInt32(konfig[index + 3 + 1], konfig[index + 3]);
-  			uint bereich_max = Helpers.ToUInt32(konfig[index + 3 + 3], konfig[index + 3 + 2]);
+  			uint bereich_min = Helpers.ToUInt32(konfig[index + CPU_CCEasy.T0_MK_CCEASYEING_SKALIERUNGEN + 1], konfig[index + CPU_CCEasy.T0_MK_CCEASYEING_SKALIERUNGEN]);
+  			uint bereich_max = Helpers.ToUInt32(konfig[index + CPU_CCEasy.T0_MK_CCEASYEING_SKALIERUNGEN + 3], konfig[index + CPU_CCEasy.T0_MK_CCEASYEING_SKALIERUNGEN + 2]);
   			
   			/*
   			 * Dezimalstellen lesen
   			 */
-  			_decimals = konfig[konfigIndex + this.operand.WertIndex - 20 + 83];
+  			_decimals = konfig[konfigIndex + this.operand.WertIndex - 20 + CPU_CCEasy.T0_MK_CCEASYEING_DECIMALS];
               
   			//Genauigkeit
               uint Genauigkeit = 1;
