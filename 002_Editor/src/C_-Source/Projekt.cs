@@ -1754,7 +1754,6 @@ namespace EvtaVel
 				}
 				if(programm == null || konstanten == null || modulKonfig == null)
 				{
-					this._IsBeimKompilieren = false;
 					return false;
 				}
 				this.GeändertSeitCompilation = false;
