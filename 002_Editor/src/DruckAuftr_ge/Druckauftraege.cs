@@ -228,8 +228,6 @@ namespace ZenlaDor.DruckAufträge.Grundformen
 			
 			text2size=args.Ausgabe.MeasureString(s2neu,font2,r2.Width,sf);
 			
-			AktEintrag=(int)AktEintrag+laengeAbgedruckt;
-			
 			if(r1.Height<(int)text1size.Height-1)
 			{
 				r1.Height=(int)text1size.Height-1;
@@ -250,6 +248,7 @@ namespace ZenlaDor.DruckAufträge.Grundformen
 			{
 				return true;
 			}
+			AktEintrag=(int)AktEintrag+laengeAbgedruckt;
 			args.Free=new Rectangle(args.Free.X,args.Free.Y+h,args.Free.Width,args.Free.Height-h);
 			if(!args.Vorbehandlung)
 			{
