@@ -33,7 +33,7 @@ public class HardwareView : TreeView, IMakeError_Behandlung, ISerializable
 	{
 		get
 		{
-			return GetScrollPos(Handle.ToInt32(), SB_VERT);
+			return GetScrollPos(Handle.ToInt32(), SB_HORZ);
 		}
 	}
 
@@ -41,7 +41,7 @@ public class HardwareView : TreeView, IMakeError_Behandlung, ISerializable
 	{
 		get
 		{
-			return GetScrollPos(Handle.ToInt32(), SB_HORZ);
+			return GetScrollPos(Handle.ToInt32(), SB_VERT);
 		}
 	}
 	#endregion Win32-Convenience ////////////////////////////////////////////////

@@ -1047,12 +1047,12 @@ namespace ProgrammSpace
 
     public int HScrollPos
     {
-      get { return GetScrollPos((int)this.Handle, SB_VERT); }
+      get { return GetScrollPos((int)this.Handle, SB_HORZ); }
     }
 
     public int VScrollPos
     {
-      get { return GetScrollPos((int)this.Handle, SB_HORZ); }
+      get { return GetScrollPos((int)this.Handle, SB_VERT); }
     }
 
     #region doublebuffering
