@@ -84,10 +84,10 @@ namespace HardwareSpace
 		/// </summary>
 		public bool IsKompatible(Operand operand)
 		{
-			if ((Typ == Typen.Input && operand.art == Operand.Art.DigitalEingang) ||
-				(Typ == Typen.Input && operand.art == Operand.Art.AnalogEingang) ||
-				(Typ == Typen.Output && operand.art == Operand.Art.DigitalAusgang) ||
-				(Typ == Typen.Output && operand.art == Operand.Art.AnalogAusgang) ||
+			if ((Typ == Typen.Input && operand.art == Operand.Art.DigitalAusgang) ||
+				(Typ == Typen.Input && operand.art == Operand.Art.AnalogAusgang) ||
+				(Typ == Typen.Output && operand.art == Operand.Art.DigitalEingang) ||
+				(Typ == Typen.Output && operand.art == Operand.Art.AnalogEingang) ||
 				(Typ == Typen.InOut && operand.art != Operand.Art.Merker) ||
 				(Typ == Typen.Modul) ||
 				(Typ == Typen.Output && operand.art == Operand.Art.Konstante))
