@@ -215,6 +215,12 @@ namespace WatchDogPRO.Tests.Programm
 			Assert.Equal(2, Haupt.Nodes.Count);
 			Assert.Equal(di.GetOperand(1).GetTreeItemText(), ((TreeItem)Haupt.Nodes[0].Nodes[2]).operand.GetTreeItemText());
 
+			Haupt.SelectedNode = Haupt.Nodes[0].Nodes[2];
+			Klick("menuItemKopieren");
+			Haupt.SelectedNode = null;
+			Klick("menuItemEinfügen");	// ein Operand ohne Ziel wird nicht eingefügt
+			Assert.Equal(2, Haupt.Nodes.Count);
+
 			Dialogwaechter.Beantworte(DialogResult.Cancel);
 			Klick("menuItemNeu");
 			Assert.Single(Dialogwaechter.Gezeigt);

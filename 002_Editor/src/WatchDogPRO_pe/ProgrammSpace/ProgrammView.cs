@@ -1015,7 +1015,7 @@ namespace ProgrammSpace
 		public bool IsDatenKompatibelInZwischenablage()
 		{
 			IDataObject doobject = Clipboard.GetDataObject();
-			return (doobject.GetDataPresent(Form1.OperatorFormat.Name)	|| (doobject.GetDataPresent(Form1.OperandFormat.Name) && !((TreeItem)this.SelectedNode).IsOperator));
+			return (doobject.GetDataPresent(Form1.OperatorFormat.Name)	|| (doobject.GetDataPresent(Form1.OperandFormat.Name) && this.SelectedNode != null && !((TreeItem)this.SelectedNode).IsOperator));
 		}
 
 		public string[] GetTelNummern()
