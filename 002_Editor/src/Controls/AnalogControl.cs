@@ -354,17 +354,23 @@ namespace EvtaVel.Controls
                 {
                     decimal step = host.operand.wertebereich.step;
                     if (step == 0) step = 1;
+                    int pos;
 
                     if ((numbox.Minimum < -32760) || (numbox.Maximum > 32760))  //Bei Virtuellen Schalter
                     {
-                        bar.Value = (int)Math.Round((decimal)(value - (GFloat)numbox.Minimum) / step);
-                        newcause = (GFloat)numbox.Minimum + (GFloat)((decimal)bar.Value * step);
+                        pos = (int)Math.Round((decimal)(value - (GFloat)numbox.Minimum) / step);
+                        newcause = (GFloat)numbox.Minimum + (GFloat)((decimal)pos * step);
                     }
                     else  //Bei Sonstigen Berechnung
                     {
-                        bar.Value = (int)Math.Round((dval - numbox.Minimum) / step);
-                        newcause = (GFloat)(numbox.Minimum + (decimal)bar.Value * step);
+                        pos = (int)Math.Round((dval - numbox.Minimum) / step);
+                        newcause = (GFloat)(numbox.Minimum + (decimal)pos * step);
                     }
+                    try
+                    {
+                        bar.Value = pos;
+                    }
+                    catch (Exception) { }
                     numbox.Value = dval = (decimal)newcause;
                 }
                 else
