@@ -179,6 +179,13 @@ namespace WatchDogPRO.Tests.Programm
 			ziehen.Invoke(Haupt, new object[] { Form1.DragedItem, null, und.Nodes[1], false });
 			Assert.Same(di.GetOperand(2), ((TreeItem)und.Nodes[1]).operand);
 
+			Form1.DragedItem = null;	// von außerhalb des Baums, etwa eine Datei
+			System.Drawing.Point über = Haupt.PointToScreen(new System.Drawing.Point(und.Nodes[1].Bounds.X + 2, und.Nodes[1].Bounds.Y + 2));
+			foreach (string ereignis in new[] { "OnDragOver", "OnDragDrop" })
+				typeof(ProgrammView).GetMethod(ereignis, BindingFlags.NonPublic | BindingFlags.Instance)
+					.Invoke(Haupt, new object[] { new DragEventArgs(null, 0, über.X, über.Y, DragDropEffects.Copy, DragDropEffects.Copy) });
+			Assert.Same(di.GetOperand(2), ((TreeItem)und.Nodes[1]).operand);
+
 			Dialogwaechter.Beantworte(DialogResult.No);
 			und.Delete(true);
 			Assert.Equal(3, Haupt.Nodes.Count);

@@ -470,7 +470,7 @@ namespace ProgrammSpace
 			}
 
 			//Drag&Drop in der Eingabenregion
-			if (Form1.DragedItem.GetType().IsSubclassOf(typeof(Operand)) && LocationNode != null)
+			if (Form1.DragedItem != null && Form1.DragedItem.GetType().IsSubclassOf(typeof(Operand)) && LocationNode != null)
 			{
 				if(((TreeItem)LocationNode).IsKompatibel((Operand)Form1.DragedItem))
 				{
@@ -525,7 +525,7 @@ namespace ProgrammSpace
 					AddOperator(op, dropDestination, false);
 				}
 			}
-			else
+			else if (dragedItem is Operand)
 			{
 				if (dropDestination != null)
 				{
