@@ -193,6 +193,13 @@ namespace WatchDogPRO.Tests.Programm
 			und.Delete(true);
 			Assert.Equal(2, Haupt.Nodes.Count);
 			Assert.False(Haupt.Nodes.Contains((TreeNode)und));
+
+			IOperator mitFremdem = OperatorList.GetOperator(18);	// sein Merker stammt aus einem anderen Projekt
+			((TreeItem)mitFremdem.Nodes[0]).SetOperand(new Merker(0) { Name = "Fremd" });
+			try { while (true) projekt.AddMerker(Haupt, projekt.NewMerker()); }
+			catch (Merker.NoMoreMerkerException) { }
+			projekt.AddOperator(mitFremdem, Haupt, null);
+			Assert.Equal(Operand.Art.Nichts, ((TreeItem)mitFremdem.Nodes[0]).operand.art);
 		}
 
 		[Fact]

@@ -281,7 +281,7 @@ namespace ProgrammSpace
 						operand1 = neuerMerker;
 					}
 				}
-				if (!fDeserialisierung) 
+				if (!fDeserialisierung && operand1 != null) 
 					operand1 = GetOperand(operand1);
 				if (operand1 != null) 
 					item.SetOperand(operand1);
