@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
+using System.Reflection;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Soap;
 using System.Windows.Forms;
 using EvtaVel.Dialoge;
@@ -195,7 +197,7 @@ namespace EvtaVel
 			try
 			{
 				using (Stream stream = File.OpenRead(datei))
-					neu = (CProjekt)new SoapFormatter().Deserialize(stream);
+					neu = (CProjekt)new SoapFormatter { Binder = new DateiTypen() }.Deserialize(stream);
 			}
 			catch (Exception ex)
 			{
@@ -347,7 +349,7 @@ namespace EvtaVel
 			try
 			{
 				using (Stream stream = File.OpenRead(datei))
-					makro = (MacroProgrammView)new SoapFormatter().Deserialize(stream);
+					makro = (MacroProgrammView)new SoapFormatter { Binder = new DateiTypen() }.Deserialize(stream);
 			}
 			catch (Exception ex)
 			{
@@ -365,6 +367,23 @@ namespace EvtaVel
 			makro.Deserialisierung();
 			projekt.AddMacro(makro);
 			MakroAnzeigen(makro);
+		}
+
+		/// <summary>
+		/// lässt beim Lesen einer Projekt- oder Macrodatei nur die Typen zu, die das Programm hineinschreibt
+		/// </summary>
+		class DateiTypen : SerializationBinder
+		{
+			static readonly Type[] fremde = { typeof(System.Collections.ArrayList), typeof(Version), typeof(Color) };
+
+			public override Type BindToType(string assemblyName, string typeName)
+			{
+				Assembly eigene = typeof(CProjekt).Assembly;
+				Type typ = new AssemblyName(assemblyName).Name == eigene.GetName().Name ? eigene.GetType(typeName) : Array.Find(fremde, t => t.FullName == typeName);
+				if (typ == null)
+					throw new SerializationException("Der Typ " + typeName + " ist in dieser Datei nicht zugelassen.");
+				return typ;
+			}
 		}
 	}
 }

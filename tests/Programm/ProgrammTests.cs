@@ -97,6 +97,13 @@ namespace WatchDogPRO.Tests.Programm
 			return op;
 		}
 
+		/// <summary>schreibt in die Datei einen Typ, den das Programm nicht speichert</summary>
+		static void Fremd(string datei)
+		{
+			using (Stream stream = File.Create(datei))
+				new System.Runtime.Serialization.Formatters.Soap.SoapFormatter().Serialize(stream, new System.Collections.Specialized.StringCollection());
+		}
+
 		static void Warte()
 		{
 			Thread.Sleep(1100); // Rückgängig-Schritte entstehen höchstens einer je Sekunde
@@ -134,6 +141,12 @@ namespace WatchDogPRO.Tests.Programm
 			Dialogwaechter.Beantworte(DialogResult.Cancel);
 			Klick("menuItemNeu");
 			Assert.Contains(Path.GetFileName(datei), Dialogwaechter.Gezeigt[0]);
+			Assert.Equal(2, Haupt.Nodes.Count);
+
+			Fremd(datei);
+			Dialogwaechter.Beantworte();
+			form.ProjektÖffnen(datei);
+			Assert.Contains("StringCollection ist in dieser Datei nicht zugelassen", Dialogwaechter.Gezeigt[0]);
 			Assert.Equal(2, Haupt.Nodes.Count);
 			File.Delete(datei);
 		}
@@ -302,6 +315,10 @@ namespace WatchDogPRO.Tests.Programm
 			Dialogwaechter.Beantworte();
 			form.MakroImportieren(datei);
 			Assert.Contains("Blink", Dialogwaechter.Gezeigt[0]);
+			Fremd(datei);
+			Dialogwaechter.Beantworte();
+			form.MakroImportieren(datei);
+			Assert.Contains("StringCollection ist in dieser Datei nicht zugelassen", Dialogwaechter.Gezeigt[0]);
 			File.Delete(datei);
 		}
 
